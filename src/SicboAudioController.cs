@@ -1,0 +1,39 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class SicboAudioController : MonoBehaviour {
+
+    public static SicboAudioController Instance;
+
+    public AudioSource SourceEffect;
+
+    public AudioClip[] SmallBig;
+    public AudioClip[] DiceNumber;
+
+    // Use this for initialization
+    void Start () {
+        Instance = this;
+
+    }
+
+    /// <summary>
+    /// Speaks each die 0.5 s apart, then after a further 1 s says small or big.
+    /// </summary>
+    public IEnumerator VoiceResult(int[] t){
+        print("asdasdasd");
+        
+        int i = 0;
+        int total = 0;
+        for(i = 0; i < t.Length; i++){
+            yield return new WaitForSeconds(0.5f);
+            // Die faces start at 1, so DiceNumber must hold six clips in face order.
+            SourceEffect.PlayOneShot(DiceNumber[t[i]-1]);
+            total += t[i];
+        }
+        yield return new WaitForSeconds(1f);
+        // Index 1 (big) when the total is over half the maximum. With three dice that means 10 or
+        // more.
+        SourceEffect.PlayOneShot(SmallBig[total > (t.Length * 6 * 0.5f) ? 1 : 0]);
+    }
+}
