@@ -70,7 +70,7 @@ public class MainController : MonoBehaviour
 
 	public static string GetServerAdd()
 	{
-		return TServer;
+		return System.Environment.GetEnvironmentVariable("GAME_SERVER") ?? TServer;
 	}
 
 	public static void AddScene(string n)
