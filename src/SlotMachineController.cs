@@ -832,7 +832,7 @@ public class SlotMachineController : MonoBehaviour {
 
 		string[] positionArray = LineManager.SlotLine [i].PositionLine.Split(',');
 		int iconType;
-		List<SlotMachineReelIconController> iconRef;
+		List<SlotMachineIconController> iconRef;
 		SlotMachineReelControllerv2 refController;
 
 		int iconWild = 0;
@@ -865,7 +865,7 @@ public class SlotMachineController : MonoBehaviour {
 						iconRef = refController.ReelIconRef;
 						// The icon list is offset by one from the result rows, so row r is icon
 						// r+1.
-						iconRef[(int.Parse(positionArray[j])+1)].GetComponent<SlotMachineReelIconController>().PlayAnimation ();
+						iconRef[(int.Parse(positionArray[j])+1)].GetComponent<SlotMachineIconController>().PlayAnimation ();
 					}
 				}
 			}

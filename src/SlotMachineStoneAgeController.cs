@@ -1077,7 +1077,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
                     {
                         // The icon index is shifted by one because AssignResult draws result[j] on
                         // ReelIconRef[1 + j], leaving icon 0 as the slot above the visible rows.
-                        reels[j].GetComponent<SlotMachineStoneReelController>().ReelIconRef[int.Parse(col[j]) + 1].GetComponent<SlotMachineReelIconController>().PlayAnimation();
+                        reels[j].GetComponent<SlotMachineStoneReelController>().ReelIconRef[int.Parse(col[j]) + 1].GetComponent<SlotMachineIconController>().PlayAnimation();
                     }
                 }
             }

@@ -53,7 +53,7 @@ public class SlotMachineStoneReelController : MonoBehaviour
     {
         for (int i = 0; i < ReelIconRef.Length; i++)
         {
-            ReelIconRef[i].GetComponent<SlotMachineReelIconController>().StopAnimation();
+            ReelIconRef[i].GetComponent<SlotMachineIconController>().StopAnimation();
         }
     }
     
@@ -72,7 +72,7 @@ public class SlotMachineStoneReelController : MonoBehaviour
 
         for(int j = 0; j < result.Count; j++)
         {
-            ReelIconRef[1 + j].GetComponent<SlotMachineReelIconController>().AssignImage(result[j]);
+            ReelIconRef[1 + j].GetComponent<SlotMachineIconController>().AssignImage(result[j]);
         }
         showResult = false;
         indexResult = 0;
@@ -107,7 +107,7 @@ public class SlotMachineStoneReelController : MonoBehaviour
                 {
                     if (indexResult < result.Count)
                     {
-                        ReelIconRef[i].GetComponent<SlotMachineReelIconController>().AssignImage(result[indexResult]);
+                        ReelIconRef[i].GetComponent<SlotMachineIconController>().AssignImage(result[indexResult]);
                         indexResult++;
                         
                     }
@@ -121,7 +121,7 @@ public class SlotMachineStoneReelController : MonoBehaviour
                 else
                 {
                     // While spinning freely, wrapped icons show code -1.
-                    ReelIconRef[i].GetComponent<SlotMachineReelIconController>().AssignImage(-1);
+                    ReelIconRef[i].GetComponent<SlotMachineIconController>().AssignImage(-1);
                 }
                     
             }
