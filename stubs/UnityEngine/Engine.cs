@@ -107,6 +107,7 @@ namespace UnityEngine
 			{
 				var name = pendingScene;
 				pendingScene = null;
+				if (!Scenes.ContainsKey(name)) { Debug.LogError("Scene '" + name + "' couldn't be loaded."); return; }
 				foreach (var go in objects.Where(o => o.transform.parent == null && !o.kept).ToArray()) DestroyNow(go);
 				Build(name);
 			}
@@ -122,7 +123,7 @@ namespace UnityEngine
 
 		static void Build(string name)
 		{
-			if (!Scenes.TryGetValue(name, out var builder)) { Debug.LogError("Scene '" + name + "' couldn't be loaded."); return; }
+			var builder = Scenes[name];
 			CurrentScene = name;
 			overlaps.Clear();
 			building = true;

@@ -253,7 +253,9 @@ public class iTween : MonoBehaviour
             case Kind.Scale:
             {
                 Vector3 target = (finished && forward) ? endVec : startVec + (endVec - startVec) * e;
-                Vector3 cur = Read();
+                // A rotation is written whole (its other axes stay at the start), since reading
+                // angles back out of a rotation may give another equal triple.
+                Vector3 cur = kind == Kind.Rotate ? startVec : Read();
                 if (axes[0]) cur.x = target.x;
                 if (axes[1]) cur.y = target.y;
                 if (axes[2]) cur.z = target.z;
