@@ -61,9 +61,9 @@ public class WukongMainController : MonoBehaviour {
 
 	private void LoadHistory() {
 		LoadingController.Instance().ShowLoading();
-		WukongAPIController.myCallback += new WukongAPIController.Callback(LoadHistoryResult);
+		MonkeyApiController.myCallback += new MonkeyApiController.Callback(LoadHistoryResult);
 		// The "0" pay-rate and bet strings request history only, with no bet placed.
-		WukongAPIController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, GameID, 0, MainController.GenerateRequestID(), "0", "0");
+		MonkeyApiController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, GameID, 0, MainController.GenerateRequestID(), "0", "0");
 	}	
 	
 	void ShowBetScreen(bool b) {		
@@ -149,13 +149,13 @@ public class WukongMainController : MonoBehaviour {
 		for(int i = 0; i < length; i++) {
 			currentBet += int.Parse(betPerSlot[i]);
 		}
-		if(currentBet <= currentCredit) {
+		if(currentBet <= MainController.Instance().balance) {
 			for(int i = 0; i < length; i++) {
 				if(float.Parse(betPerSlot[i]) > 0) {
 					BetButtons[i].SendMessage("Rebet", float.Parse(betPerSlot[i]));
 				}
 			}
-			totalBet = currentBet;
+			totalBet = currentBet - CurrentChipValue; // UpdateTotalBet adds one chip
 			UpdateTotalBet(currentBet);
 			ButtonBet.interactable = true;
 		}
@@ -335,9 +335,9 @@ public class WukongMainController : MonoBehaviour {
 		if (LoadingController.Instance())
 			LoadingController.Instance().ShowLoading();
 				
-		WukongAPIController.myCallback += new WukongAPIController.Callback (ExitResult);
+		MonkeyApiController.myCallback += new MonkeyApiController.Callback (ExitResult);
 		// 8 is the same value as GameID.
-		WukongAPIController.ExitGame(MainController.Instance().ssid, MainController.Instance ().username, 8);
+		MonkeyApiController.ExitGame(MainController.Instance().ssid, MainController.Instance ().username, 8);
 	}
 	
 	public void Guide(bool open) {
@@ -392,8 +392,8 @@ public class WukongMainController : MonoBehaviour {
 		print(payRate);
 		print (betString);
 
-		WukongAPIController.myCallback += new WukongAPIController.Callback(LoadHistoryResult);
-		WukongAPIController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, GameID, 0, MainController.GenerateRequestID(), payRate, betString);
+		MonkeyApiController.myCallback += new MonkeyApiController.Callback(LoadHistoryResult);
+		MonkeyApiController.GetResult(MainController.Instance().ssid, MainController.Instance().playerid, 0, GameID, 0, MainController.GenerateRequestID(), payRate, betString);
 	}
 
 
@@ -434,7 +434,7 @@ public class WukongMainController : MonoBehaviour {
 
 		LoadingController.Instance().ShowLoading();
 	
-		WukongAPIController.myCallback -= new WukongAPIController.Callback(ExitResult);
+		MonkeyApiController.myCallback -= new MonkeyApiController.Callback(ExitResult);
 
 		if(s.IndexOf("connectionfail") > -1) {
 			Application.LoadLevelAsync("GameContent");
@@ -510,7 +510,7 @@ public class WukongMainController : MonoBehaviour {
 		// Removing a newly created delegate works because delegates compare equal by target and
 		// method. Each request adds the handler once and the handler removes it, so it never runs
 		// twice for one reply.
-		WukongAPIController.myCallback -= new WukongAPIController.Callback(LoadHistoryResult);
+		MonkeyApiController.myCallback -= new MonkeyApiController.Callback(LoadHistoryResult);
 
     	// The failure marker is checked before parsing, so that reply never goes to the JSON
     	// parser.
