@@ -26,10 +26,10 @@ public class BaccaratMain : MonoBehaviour {
 	public 					GameObject 			RebetButton;
 	public 					GameObject 			CardPrefab;
 	public 					Transform 			[] 	ChipReferencePoint;
-	public 					BaccaratBetButton  			BetPlayerArea;
-	public 					BaccaratBetButton  			BetBankerArea;
-	public 					BaccaratBetButton  			BetTieArea;
-	public 					BaccaratHistoryController 	historyController;
+	public 					DragonTigerBetButton  			BetPlayerArea;
+	public 					DragonTigerBetButton  			BetBankerArea;
+	public 					DragonTigerBetButton  			BetTieArea;
+	public 					DragonTigerHistoryController 	historyController;
 	public 					Text 				TextCredit;
 	public 					Text 				TextTotalBet;
 	public 					Text 				TextTotalWin;
@@ -135,8 +135,8 @@ public class BaccaratMain : MonoBehaviour {
 	{
 		EventSystem.SetActive (false);
 		LoadingController.Instance ().ShowLoading ();
-		BaccaratApi.myCallback += new BaccaratApi.Callback(ExitResult);
-		BaccaratApi.ExitGame(MainController.Instance().ssid ,MainController.Instance().username, GameID);
+		DragonTigerApi.myCallback += new DragonTigerApi.Callback(ExitResult);
+		DragonTigerApi.ExitGame(MainController.Instance().ssid ,MainController.Instance().username, GameID);
 	}
 
 	public void ExitResult(string s)
@@ -144,7 +144,7 @@ public class BaccaratMain : MonoBehaviour {
 		EventSystem.SetActive (true);
 		// A new delegate with the same target and method compares equal, so this removes the
 		// handler added in ExitGame.
-		BaccaratApi.myCallback -= new BaccaratApi.Callback(ExitResult);
+		DragonTigerApi.myCallback -= new DragonTigerApi.Callback(ExitResult);
 		if (s.IndexOf("connectionfail") > -1)
 		{
 			Application.LoadLevelAsync("GameContent");
@@ -241,10 +241,10 @@ public class BaccaratMain : MonoBehaviour {
 
 	void GetUserHistory()
 	{
-		BaccaratApi.myCallback += new BaccaratApi.Callback(ReturnedResult);		
+		DragonTigerApi.myCallback += new DragonTigerApi.Callback(ReturnedResult);		
 		// Bets and pay rates of "0" ask only for state; the reply then has an empty result and
 		// only the history is shown.
-		BaccaratApi.GetResult(MainController.Instance().ssid ,MainController.Instance().playerid, GameID, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID () , "0" , "0");	
+		DragonTigerApi.GetResult(MainController.Instance().ssid ,MainController.Instance().playerid, GameID, MainController.Instance().lockfreespinmode, MainController.GenerateRequestID () , "0" , "0");	
 	}
 
 
@@ -339,7 +339,7 @@ public class BaccaratMain : MonoBehaviour {
 		GameObject[] g = GameObject.FindGameObjectsWithTag ("BetButton");
 		foreach (GameObject go in g)
 		{
-			go.GetComponent<BaccaratBetButton>().Reset();
+			go.GetComponent<DragonTigerBetButton>().Reset();
 		}
 		RebetButton.SetActive (true);		
 	}
@@ -413,7 +413,7 @@ public class BaccaratMain : MonoBehaviour {
 		GameObject[] g = GameObject.FindGameObjectsWithTag ("BetButton");
 		foreach (GameObject go in g)
 		{
-			go.GetComponent<BaccaratBetButton>().Reset();
+			go.GetComponent<DragonTigerBetButton>().Reset();
 			go.GetComponent<Button>().interactable = true;
 		}
 		EventSystem.SetActive (true);
@@ -453,8 +453,8 @@ public class BaccaratMain : MonoBehaviour {
 		// "10_0_20" amounts.
 		string payrate = BetPlayerArea.PayRate + "_" + BetTieArea.PayRate + "_" + BetBankerArea.PayRate;
 		string allBetAmt = playerBet+"_"+tieBet+"_"+bankerBet;
-		BaccaratApi.myCallback += new BaccaratApi.Callback(ReturnedResult);		
-		BaccaratApi.GetResult(MainController.Instance().ssid ,MainController.Instance().playerid, GameID,MainController.Instance().lockfreespinmode, MainController.GenerateRequestID () , payrate , allBetAmt);
+		DragonTigerApi.myCallback += new DragonTigerApi.Callback(ReturnedResult);		
+		DragonTigerApi.GetResult(MainController.Instance().ssid ,MainController.Instance().playerid, GameID,MainController.Instance().lockfreespinmode, MainController.GenerateRequestID () , payrate , allBetAmt);
 	}
 
 	/// <summary>
@@ -765,7 +765,7 @@ public class BaccaratMain : MonoBehaviour {
 	public void ReturnedResult(string s)
 	{	
 		print (s);
-		BaccaratApi.myCallback -= new BaccaratApi.Callback(ReturnedResult);
+		DragonTigerApi.myCallback -= new DragonTigerApi.Callback(ReturnedResult);
 		if (LoadingController.Instance ())
 		{
 			LoadingController.Instance().HideLoading();
