@@ -41,11 +41,11 @@ public class DragonTigerHistoryController : MonoBehaviour
         // A null string throws at r.Length before the null check is reached.
         if (r.Length > 0 && r != null)
         {
-            // Separators are dropped and at most 14 digits are kept, filling the 7 by 2 grid.
+            // Separators are dropped and the newest 14 digits are kept, filling the 7 by 2 grid.
             string ts = r.Replace("|", string.Empty);
             if(ts.Length > 14)
             {
-                ts = ts.Substring(0, 14);
+                ts = ts.Substring(ts.Length - 14);
             }
 
             for (int i = 0; i < ts.Length; i++)
