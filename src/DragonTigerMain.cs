@@ -115,6 +115,7 @@ public class DragonTigerMain : MonoBehaviour {
     }
 
     public void CloseGameGuide() {
+        showGuide = false;
         GameGuide.SetActive(false);
     }
 
