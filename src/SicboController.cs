@@ -87,7 +87,6 @@ public class SicboController : MonoBehaviour {
         // i is a step such as +1 or -1. Steps past either end of BetValue are ignored.
         if(chipIndex + i >= 0 && chipIndex + i <= BetValue.Length - 1){
             chipIndex+= i;
-            currentBet = BetValue[chipIndex];
             EffectController.SendMessage("ChangeChip", chipIndex,SendMessageOptions.RequireReceiver);
         }
         print(chipIndex);
@@ -138,6 +137,7 @@ public class SicboController : MonoBehaviour {
         if(triple){
             print(Board.GetTriple(firstValue).gameObject.name);
             totalWin += Board.GetTriple(firstValue).GetPayout();
+            totalWin += Board.GetAnyTriple().GetPayout();
         }
 
         //check double
@@ -164,6 +164,7 @@ public class SicboController : MonoBehaviour {
         SicboBetButton totalButton = Board.GetTotal(total);
         if(totalButton != null){
             print(totalButton.gameObject.name);
+            totalWin += totalButton.GetPayout();
         }
         //check any two
         List<string> process = new List<string>();
@@ -193,6 +194,7 @@ public class SicboController : MonoBehaviour {
             totalWin += Board.GetAnyOne(result[i2]).GetPayout();
         }
 
+        Instantiate(HistoryController.PrefabHistory, HistoryController.transform).GetComponent<SicboHistoryPanel>().Assign(new int[]{result[0], result[1], result[2], total});
         SicboAudioController.Instance.StartCoroutine(SicboAudioController.Instance.VoiceResult(result));
 
         print("total win " + totalWin);
@@ -212,6 +214,7 @@ public class SicboController : MonoBehaviour {
     /// </summary>
     private void AnimateWin(){
         EffectController.GetComponent<SicboEffect>().AnimateWin(balance, totalWin);
+        balance += totalWin;
         
     }
 }
