@@ -56,7 +56,7 @@ public class SicboController : MonoBehaviour {
     /// balance is taken at once.
     /// </summary>
     public void PlaceBet(SicboBetButton b){
-        if((b.GetCurrentBet()+BetValue[chipIndex] <= ColumnTotalBet) && (currentBet + BetValue[chipIndex] <= OverallTotalBet) && (balance - (currentBet + BetValue[chipIndex])>=0) ){
+        if((b.GetCurrentBet()+BetValue[chipIndex] <= ColumnTotalBet) && (currentBet + BetValue[chipIndex] <= OverallTotalBet) && (balance - BetValue[chipIndex]>=0) ){
             currentBet += BetValue[chipIndex];
             b.AddBet(BetValue[chipIndex]);
             print(b.name + "  " + BetValue[chipIndex]);
