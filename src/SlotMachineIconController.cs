@@ -19,6 +19,7 @@ public class SlotMachineIconController : MonoBehaviour {
 	//===========  CORE FUNCTION  ===========
 
 	void Start () {
+		icon = GetComponent<RawImage>();
 		if(MainSprite == null){
 			print(name+" MainSprite is not assigned!");
 		}

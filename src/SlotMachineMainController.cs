@@ -767,7 +767,7 @@ public class SlotMachineMainController : MonoBehaviour {
 			
 			TextWin.text = "0";
 
-			StartCoroutine(DelayStopAfterSpin()); 
+			StartCoroutine("DelayStopAfterSpin");
 		}
 		else
 		{
@@ -829,9 +829,6 @@ public class SlotMachineMainController : MonoBehaviour {
 		ButtonCenter.GetComponent<Button>().interactable = false;
 
 		iTween.AudioTo(gameObject, iTween.Hash("audiosource", SpinAudioSource,"volume",0, "time",1));
-		// Stopping by name only ends coroutines started by name; DelayStopAfterSpin is started
-		// with the IEnumerator overload and keeps running, so DisplayResult can be reached twice
-		// per spin.
 		StopCoroutine ("DelayStopAfterSpin");
 		ButtonStopSpin.SetActive(false); 
 		DisplayResult ();
