@@ -18,6 +18,10 @@ public class SlotMachineIconController : MonoBehaviour {
 	
 	//===========  CORE FUNCTION  ===========
 
+	void Awake () {
+		icon = GetComponent<RawImage>();
+	}
+
 	void Start () {
 		if(MainSprite == null){
 			print(name+" MainSprite is not assigned!");
