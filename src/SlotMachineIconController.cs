@@ -18,11 +18,8 @@ public class SlotMachineIconController : MonoBehaviour {
 	
 	//===========  CORE FUNCTION  ===========
 
-	void Awake () {
-		icon = GetComponent<RawImage>();
-	}
-
 	void Start () {
+		icon = GetComponent<RawImage>();
 		if(MainSprite == null){
 			print(name+" MainSprite is not assigned!");
 		}

@@ -21,6 +21,15 @@ namespace Host
 			c.MaxBetPerLine = 5;
 			c.StopInterval = 0.3f;
 		}
+
+		[Scene]
+		public static void SlotMachineStoneAge()
+		{
+			var c = SlotScene.Controller<SlotMachineStoneAgeController>(typeof(SlotMachineStoneReelController));
+			c.MinBetPerLine = 1;
+			c.MaxBetPerLine = 3;
+			c.StopInterval = 0.3f;
+		}
 	}
 
 	static class SlotScene
