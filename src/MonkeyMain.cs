@@ -529,7 +529,7 @@ public class MonkeyMain : MonoBehaviour {
 
 		if(jackpot > 0){
 			ResultScreen.SetActive(true);
-			ResultScreen.GetComponent<MonkeyResultController>().StartCoroutine("SetJackpot", jackpot);
+			ResultScreen.GetComponent<MonkeyResultController>().StartCoroutine("SetJackpot", (int)jackpot);
 		}
 
 	}
