@@ -36,7 +36,7 @@ namespace UnityEngine
 		/// <summary>Clears every object and all state, for a new run.</summary>
 		public static void Reset()
 		{
-			foreach (var go in objects.ToArray()) go.destroyed = true;
+			foreach (var go in objects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
 			objects.Clear(); built.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear();
 			loadable.Clear(); keysDown.Clear(); keysNext.Clear(); overlaps.Clear();
 			building = false; frame = 0; pendingScene = null; CurrentScene = null; QuitRequested = false;
