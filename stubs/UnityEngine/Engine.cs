@@ -449,7 +449,7 @@ namespace UnityEngine
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray) return t.GetArrayRank() == 1 && Serialized(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
-			return t.IsValueType ? t.Assembly == typeof(Object).Assembly || t.IsSerializable : t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !(t.IsGenericType);
+			return t.IsValueType ? t.Assembly == typeof(Object).Assembly || t.IsDefined(typeof(SerializableAttribute), false) : t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !(t.IsGenericType);
 		}
 
 		static object CopyValue(object v, Dictionary<Object, Object> map, bool deep)
@@ -469,7 +469,7 @@ namespace UnityEngine
 				foreach (var e in (IList)v) list.Add(CopyValue(e, map, deep));
 				return list;
 			}
-			if (!deep || !type.IsSerializable) return v;
+			if (!deep || !type.IsDefined(typeof(SerializableAttribute), false)) return v;
 			var obj = Activator.CreateInstance(type, true);
 			foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
 				f.SetValue(obj, CopyValue(f.GetValue(v), map, deep));
