@@ -1,6 +1,5 @@
 // Stand-in for the iTween tweening plugin, written from its callers in src/ (not from the plugin's source).
 using System.Collections;
-using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 /// <summary>
@@ -123,13 +122,9 @@ public class iTween : MonoBehaviour
                 startVec = Read();
                 endVec = startVec;
                 string whole = kind == Kind.Move ? "position" : kind == Kind.Scale ? "scale" : "rotation";
-                if (Has(args, whole))
+                if (args[whole] is Vector3 v)
                 {
-                    object w = args[whole];
-                    if (w is Transform tr)
-                        endVec = kind == Kind.Move ? (isLocal ? tr.localPosition : tr.position)
-                               : kind == Kind.Scale ? tr.localScale : (isLocal ? tr.localEulerAngles : tr.eulerAngles);
-                    else if (w is Vector3 v) endVec = v;
+                    endVec = v;
                     axes[0] = axes[1] = axes[2] = true;
                 }
                 if (Has(args, "x")) { endVec.x = ToFloat(args["x"]); axes[0] = true; }
@@ -144,7 +139,7 @@ public class iTween : MonoBehaviour
                 break;
             case Kind.ShakeScale:
             case Kind.PunchPosition:
-                amount = Has(args, "amount") && args["amount"] is Vector3 a ? a : Vector3.zero;
+                amount = Vector3.zero;
                 if (Has(args, "x")) amount.x = ToFloat(args["x"]);
                 if (Has(args, "y")) amount.y = ToFloat(args["y"]);
                 if (Has(args, "z")) amount.z = ToFloat(args["z"]);
@@ -223,19 +218,18 @@ public class iTween : MonoBehaviour
         float p = duration <= 0f ? 1f : elapsed / duration;
         if (!forward) p = 1f - p;
         if (finished) { stopped = true; Destroy(this); }
-        System.Exception failure = Apply(p, finished);
+        Apply(p, finished);
         if (finished && Has(args, "oncomplete"))
         {
             GameObject receiver = args["oncompletetarget"] as GameObject;
             if (receiver == null) receiver = gameObject;
             if (receiver != null && args["oncomplete"] is string name)
-                receiver.SendMessage(name, args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
+                receiver.SendMessage(name, null, SendMessageOptions.DontRequireReceiver);
         }
-        if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
     }
 
-    // Sets the tweened value for progress p (0..1 along the curve); returns an exception thrown by an Action callback.
-    System.Exception Apply(float p, bool finished)
+    // Sets the tweened value for progress p (0..1 along the curve).
+    void Apply(float p, bool finished)
     {
         float e = (finished && forward) ? 1f : Ease(ease, p);
         switch (kind)
@@ -243,11 +237,12 @@ public class iTween : MonoBehaviour
             case Kind.Value:
             {
                 float v = (finished && forward) ? toValue : fromValue + (toValue - fromValue) * e;
-                return OnUpdate(v);
+                OnUpdate(v);
+                return;
             }
             case Kind.Audio:
                 if (audioSource != null) audioSource.volume = fromValue + (toValue - fromValue) * e;
-                return null;
+                return;
             case Kind.Move:
             case Kind.Rotate:
             case Kind.Scale:
@@ -260,7 +255,7 @@ public class iTween : MonoBehaviour
                 if (axes[1]) cur.y = target.y;
                 if (axes[2]) cur.z = target.z;
                 Write(cur);
-                return null;
+                return;
             }
             default:
             {
@@ -276,29 +271,20 @@ public class iTween : MonoBehaviour
                 }
                 Write(Read() - lastOffset + offset);
                 lastOffset = offset;
-                return null;
+                return;
             }
         }
     }
 
     static float Shake(float a) { return a == 0f ? 0f : UnityEngine.Random.Range(-a, a); }
 
-    System.Exception OnUpdate(float value)
+    void OnUpdate(float value)
     {
         object handler = args["onupdate"];
         if (handler is string name)
             gameObject.SendMessage(name, value, SendMessageOptions.DontRequireReceiver);
         else if (handler is System.Action<object> action)
-        {
-            try { action(value); }
-            catch (System.Exception ex) { return ex; }
-        }
-        else if (handler is System.Action<float> floatAction)
-        {
-            try { floatAction(value); }
-            catch (System.Exception ex) { return ex; }
-        }
-        return null;
+            action(value);
     }
 
     // ---- easing: t in 0..1 to a fraction of the way (0 at the start, 1 at the end) ----
