@@ -5,7 +5,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public class Texture : Object { }
-	public class Texture2D : Texture { }
 	public class Sprite : Object { }
 	public class AudioClip : Object { }
 	public class RuntimeAnimatorController : Object { }
@@ -19,7 +18,7 @@ namespace UnityEngine
 	{
 		public Shader shader;
 		public Texture mainTexture;
-		public Vector2 mainTextureScale = Vector2.one;
+		public Vector2 mainTextureScale = new Vector2(1, 1);
 		public Vector2 mainTextureOffset;
 		public Material(Shader shader) { this.shader = shader; }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { mainTextureOffset = offset; }
@@ -55,9 +54,8 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1;
 		public bool loop, playOnAwake = true;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
@@ -66,7 +64,6 @@ namespace UnityEngine
 	{
 		internal string state;
 		public float length { get { return state == null ? 0 : 1; } }
-		public bool IsName(string name) { return state == name; }
 	}
 
 	/// <summary>Plays nothing: it keeps the controller and the state last played.</summary>
@@ -83,8 +80,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public int emitted;
-		public void Emit(int count) { emitted += count; }
+		public void Emit(int count) { }
 	}
 
 	public class Camera : Behaviour
@@ -136,7 +132,7 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		public bool isTrigger;
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1, 1);
 	}
 
 	public static class Physics

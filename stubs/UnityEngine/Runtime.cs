@@ -10,7 +10,7 @@ namespace UnityEngine
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
 	public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, LeftArrow, RightArrow, UpArrow, DownArrow, Alpha0, Alpha1, Alpha2, Alpha3, A, B, C, D, S, W }
 
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public static class SleepTimeout { public const int NeverSleep = -1; }
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -58,7 +58,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Output(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message) { Log(message); }
 	}
 
@@ -146,6 +145,5 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		internal string[] scenes;
-		public string[] GetAllScenePaths() { return scenes; }
 	}
 }
