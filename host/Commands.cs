@@ -35,6 +35,7 @@ namespace Host
 				}
 			}
 			catch (ArgumentOutOfRangeException) { Engine.Output("missing argument: " + line); }
+			catch (Exception e) when (e is FormatException || e is ArgumentException) { Engine.Output("bad argument: " + line); }
 		}
 
 		/// <summary>The scene's name, then each active text as OBJECT: text.</summary>

@@ -139,7 +139,10 @@ public class GameSelectionScript : MonoBehaviour
 			if(result == string.Empty)
 				StartCoroutine(DownloadGame(link, sceneName)) ;
 			else
+			{
+				LoadingController.Instance().HideLoading() ;
 				ErrorNoticeController.Instance.DisplayError(result) ;
+			}
 		}
 	}
 

@@ -80,7 +80,8 @@ public class LobbyTests
 	public void EscapeQuitsFromLogin()
 	{
 		using var h = new Harness();
-		h.Run("wait 2", "key Escape", "wait 0.1");
+		Assert.Contains("bad argument: key Foo", h.Run("wait 2", "key Foo", "wait x"));
+		h.Run("key Escape", "wait 0.1");
 		Assert.True(Engine.QuitRequested);
 	}
 
@@ -101,12 +102,29 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void TappingATileSelectsItOrOpensTheFrontOne()
+	{
+		using var h = new Harness();
+		h.Login();
+		var select = UnityEngine.Object.FindObjectOfType<GameSelectionScript>();
+		h.Run("call ContentRotation OnMouseUpAsButton 400,50", "wait 1");
+		Assert.Equal(1, select.gameId);
+		h.Run("call ContentRotation OnMouseUpAsButton 215,240", "wait 1");
+		Assert.Equal(2, select.gameId);
+		h.Run("call GameSelectionScript LoadGame", "wait 1");
+		Assert.Equal("DragonTiger", Engine.CurrentScene);
+		h.Run("load GameContent", "wait 1", "call ContentRotation OnMouseUpAsButton 400,240", "wait 1");
+		Assert.Equal("MonkeyThunderbolt", Engine.CurrentScene);
+	}
+
+	[Fact]
 	public void OfflineGameAndLogOut()
 	{
 		using var h = new Harness("1.0", null, "--offline", "1");
 		h.Login();
 		h.Run("call GameSelectionScript LoadGame", "wait 1");
 		Assert.Contains("ErrorText: The game is offline.", h.Show());
+		Assert.DoesNotContain("TextLoading", h.Show());
 		h.Run("call GameSelectionScript LogOut", "wait 0.1");
 		Assert.Equal("Login", Engine.CurrentScene);
 		h.Login();

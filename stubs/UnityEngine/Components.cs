@@ -143,10 +143,34 @@ namespace UnityEngine
 				.SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled).ToArray();
 		}
 
+		/// <summary>The nearest enabled box Collider, not a trigger, that the ray meets within maxDistance.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = new RaycastHit();
-			return false;
+			float nearest = maxDistance;
+			foreach (var c in Engine.SceneObjects().Where(g => g.Live).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled && !c.isTrigger))
+			{
+				float t = Enter(ray, c.transform.position, c.size);
+				if (t >= 0 && t <= nearest) { nearest = t; hit.collider = c; }
+			}
+			return hit.collider != null;
+		}
+
+		// How far along the ray it enters the box (0 from inside), or -1 where it misses.
+		static float Enter(Ray ray, Vector3 centre, Vector3 size)
+		{
+			float[] o = { ray.origin.x - centre.x, ray.origin.y - centre.y, ray.origin.z - centre.z };
+			float[] d = { ray.direction.x, ray.direction.y, ray.direction.z };
+			float[] h = { size.x / 2, size.y / 2, size.z / 2 };
+			float near = 0, far = float.MaxValue;
+			for (int i = 0; i < 3; i++)
+			{
+				if (d[i] == 0) { if (o[i] < -h[i] || o[i] > h[i]) return -1; continue; }
+				float a = (-h[i] - o[i]) / d[i], b = (h[i] - o[i]) / d[i];
+				near = System.Math.Max(near, System.Math.Min(a, b));
+				far = System.Math.Min(far, System.Math.Max(a, b));
+			}
+			return near <= far ? near : -1;
 		}
 	}
 }
