@@ -19,6 +19,7 @@ public class MonkeyGameGuideController : MonoBehaviour
 	public void Open()
 	{
 		currentPage = 0;
+		ButtonNext.SetActive(Page.Length > 1);
 		NextPage ( 0 );
 	}
 

@@ -402,6 +402,8 @@ public class MonkeyMain : MonoBehaviour {
 		// Cleared stakes are returned to the displayed credit in one step.
 		CreditText.text = (double.Parse(CreditText.text) + TotalBet).ToString("f2");
 		TotalBet = 0;
+		betList.Clear();
+		amountList.Clear();
 		StartRaceButton.GetComponent<Button>().interactable = false;
 	}
 

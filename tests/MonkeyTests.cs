@@ -66,6 +66,9 @@ public class MonkeyTests
 		Assert.Equal(0, Stake("Bet 5-6"));
 		Assert.Contains("CreditText: 1000.00", h.Show());
 		Assert.False(Interactable("StartRaceButton"));
+		h.Run(Press("UndoButton"), Release("UndoButton"));
+		Assert.Equal(0, Stake("Bet 5-6"));
+		Assert.Contains("CreditText: 1000.00", h.Show());
 	}
 
 	[Fact]
@@ -96,15 +99,20 @@ public class MonkeyTests
 	}
 
 	[Fact]
-	public void Bonus_RevealsTheFreeMonkeyAndTheJackpot()
+	public void Bonus_RevealsTheFreeMonkeyAndTheJackpotAndPaysAllThreePairs()
 	{
 		using var h = Open("49");
+		float Rate(string button) => O(button).GetComponent<MonkeyBetButton>().GetPayout();
+		float won = 100 * (Rate("Bet 1-2") + Rate("Bet 1-3") + Rate("Bet 2-3")) + 60;
+		h.Run("call MonkeyMain ChangeBetAmount 100", Press("Bet 1-3"), Release("Bet 1-3"), Press("Bet 2-3"), Release("Bet 2-3"));
 		Race(h);
 		var show = h.Show();
 		Assert.Contains("Result: 2 - 1", show);
 		Assert.Contains("FreeMonkeyText: 3", show);
 		Assert.Contains("Jackpot: 60", show);
 		Assert.Equal("Wukong", MonkeyMain.Instance().Wukong.GetComponent<Animator>().state);
+		h.Run("wait 8", "call MonkeyMain SkipToBetScreen");
+		Assert.Contains("CreditText: " + (700 + won).ToString("f2"), h.Show());
 	}
 
 	[Fact]
@@ -147,6 +155,11 @@ public class MonkeyTests
 		Assert.Null(O("ButtonNext"));
 		h.Run("call MonkeyMain CloseGameGuide");
 		Assert.DoesNotContain("Page", h.Show());
+		h.Run("call MonkeyMain DisplayGuide");
+		Assert.NotNull(O("ButtonNext"));
+		h.Run("call GameGuide NextPage 1");
+		Assert.Contains("Page1: ", h.Show());
+		h.Run("call MonkeyMain CloseGameGuide");
 		h.Run("call MonkeyMain ExitGame", "wait 1");
 		Assert.Equal("GameContent", Engine.CurrentScene);
 		h.Run("call GameSelectionScript LoadGame", "wait 1");

@@ -105,7 +105,7 @@ public partial class Server
         return idx + hi - lo - 1;
     }
 
-    /// <summary>Monkey race: result "a_b_c", eagle, jackpot; history newest first, "a_b_rate_jackpot" (three pairs when c is above 0).</summary>
+    /// <summary>Monkey race: result "a_b_c", eagle, jackpot; a bonus monkey c pays a-c and b-c too; history newest first, "a_b_rate_jackpot" (three pairs when c is above 0).</summary>
     void MonkeyRound(Dictionary<string, object> b, Dictionary<string, string> f, Player p, GameState st)
     {
         if (TakeStake(b, f, p, 15, out var bets, out var rates))
@@ -115,7 +115,8 @@ public partial class Server
             if (rng.NextDouble() < 0.15) do c = rng.Next(1, 7); while (c == a || c == s);
             if (rng.NextDouble() < 0.3) do eagle = rng.Next(1, 7); while (eagle == a || eagle == s || eagle == c);
             int jackpot = rng.NextDouble() < 0.05 ? rng.Next(5, 51) * 10 : 0;
-            decimal win = Math.Round(bets[PairIndex(a, s)] * rates[PairIndex(a, s)], 2) + jackpot;
+            decimal Pays(int x, int y) => Math.Round(bets[PairIndex(x, y)] * rates[PairIndex(x, y)], 2);
+            decimal win = Pays(a, s) + (c > 0 ? Pays(a, c) + Pays(s, c) : 0) + jackpot;
             p.Balance += win;
             string Entry(int x, int y) => x + "_" + y + "_" + rates[PairIndex(x, y)].ToString("0.##", Inv) + "_" + jackpot;
             st.History.Insert(0, c > 0 ? Entry(a, s) + "," + Entry(a, c) + "," + Entry(s, c) : Entry(a, s));
