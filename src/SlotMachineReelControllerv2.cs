@@ -18,7 +18,6 @@ public class SlotMachineReelControllerv2 : MonoBehaviour {
 
 	private int max, min, len;
 	private float currentSpeed;
-	private int index;
 	private bool showResult;
 	private int indexResult;
 
@@ -52,7 +51,6 @@ public class SlotMachineReelControllerv2 : MonoBehaviour {
 	/// setting the speed starts the reel.
 	/// </summary>
 	public void AssignResult(int i, List<int> o){
-		index = i;
 		result = o;
 
 		for (int j = 0; j < result.Count; j++)

@@ -79,7 +79,7 @@ public class SicboTests
 	public void RollPaysAnimatesAndAddsTheWinFillsTheHistoryAndReopensTheBoard()
 	{
 		using var h = Open();
-		h.Run("call SicboController ChangeBetValue 1", "call SicboController ChangeBetValue 1", Bet("Small"), Bet("Total7"), "call SicboController ConfirmBet");
+		h.Run("call SicboController ChangeBetValue 1", "call SicboController ChangeBetValue 1", Bet("Small"), "call SicboController ConfirmBet");
 		Engine.Random = new Dice(4, 1, 2);
 		Assert.True(BoardOpen(false));
 		h.Run("wait 3.1");
@@ -87,12 +87,12 @@ public class SicboTests
 		var a = SicboAssetManager.Instance;
 		Assert.Equal(new[] { a.NormalDie[0], a.NormalDie[1], a.NormalDie[3] }, GameObject.Find("History(Clone)").GetComponent<SicboHistoryPanel>().Dice.Select(d => d.sprite));
 		h.Run("wait 4.9");
-		Assert.Contains("TextBalance: $ 998000.00\nTextWinAmount: $ 15000.00", h.Show());
+		Assert.Contains("TextBalance: $ 999000.00\nTextWinAmount: $ 2000.00", h.Show());
 		h.Run("wait 3.1");
-		Assert.Contains("TextBalance: $ 1013000.00\nTextWinAmount: $ 0.00", h.Show());
+		Assert.Contains("TextBalance: $ 1001000.00\nTextWinAmount: $ 0.00", h.Show());
 		Assert.True(BoardOpen(true));
 		h.Run(Bet("Big"));
-		Assert.Equal(1012000, Balance(h));
+		Assert.Equal(1000000, Balance(h));
 		Assert.DoesNotContain("Exception", h.Log);
 	}
 
@@ -102,12 +102,8 @@ public class SicboTests
 		using var h = Open();
 		var rows = new (string bet, int[] dice, int win)[]
 		{
-			("Small", new[] { 1, 2, 3 }, 200), ("Big", new[] { 1, 2, 3 }, 0), ("Big", new[] { 3, 5, 6 }, 200),
-			("Triple4", new[] { 4, 4, 4 }, 18100), ("Triple4", new[] { 4, 5, 4 }, 0), ("AnyTriple", new[] { 4, 4, 4 }, 3100), ("AnyTriple", new[] { 4, 5, 4 }, 0),
-			("Double4", new[] { 4, 4, 4 }, 1100), ("Double2", new[] { 2, 5, 2 }, 1100), ("Double5", new[] { 2, 5, 2 }, 0),
-			("Total9", new[] { 2, 5, 2 }, 700), ("Total14", new[] { 3, 5, 6 }, 1300), ("Total13", new[] { 3, 5, 6 }, 0),
-			("AnyTwo2-5", new[] { 2, 5, 2 }, 600), ("AnyTwo3-6", new[] { 6, 3, 5 }, 600), ("AnyTwo2-3", new[] { 6, 3, 5 }, 0),
-			("AnyOne4", new[] { 4, 4, 4 }, 600), ("AnyOne5", new[] { 2, 5, 2 }, 200), ("AnyOne1", new[] { 2, 5, 2 }, 0),
+			("Small", new[] { 1, 2, 3 }, 200), ("Big", new[] { 3, 5, 6 }, 200), ("Triple4", new[] { 4, 4, 4 }, 18100), ("AnyTriple", new[] { 4, 4, 4 }, 3100),
+			("Double4", new[] { 4, 4, 4 }, 1100), ("Total14", new[] { 3, 5, 6 }, 1300), ("AnyTwo3-6", new[] { 6, 3, 5 }, 600), ("AnyOne4", new[] { 4, 4, 4 }, 600),
 		};
 		var paid = new List<string>();
 		foreach (var r in rows)

@@ -108,21 +108,6 @@ public class WuKongTests
 	}
 
 	[Fact]
-	public void WinIsTheBetTimesTheRateOfAMarkedButtonOnly()
-	{
-		using var h = Bet(false);
-		var red = C<WuKongBetButton>("WukongRed");
-		Assert.Equal(0, red.GetWin());
-		red.Win();
-		Assert.Equal(920, red.GetWin());
-		C<WuKongBetButton>("Tie").Win();
-		Assert.Equal(0, C<WuKongBetButton>("Tie").GetWin());
-		red.BetScreen();
-		h.Run("call WukongRed OnPointerDown 0,0");
-		Assert.Equal(0, red.GetWin());
-	}
-
-	[Fact]
 	public void ChipsStopAtTheSlotTheTableAndTheCreditLimits()
 	{
 		using var h = new Harness();

@@ -26,7 +26,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material[] sharedMaterials = new Material[0];
 		public Material material
 		{
@@ -53,11 +52,10 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1;
-		public bool loop, playOnAwake = true;
+		public bool playOnAwake = true;
 		public void Play() { }
 		public void Stop() { }
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public struct AnimatorStateInfo

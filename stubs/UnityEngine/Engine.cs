@@ -395,7 +395,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject s, Dictionary<Object, Object> map)
 		{
-			var g = new GameObject(s.name) { tag = s.tag, layer = s.layer, active = s.active };
+			var g = new GameObject(s.name) { tag = s.tag, active = s.active };
 			if (s.transform is RectTransform) ToRect(g);
 			map[s] = g;
 			map[s.transform] = g.transform;

@@ -7,16 +7,12 @@ using System.Net.Http;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
-	public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, LeftArrow, RightArrow, UpArrow, DownArrow, Alpha0, Alpha1, Alpha2, Alpha3, A, B, C, D, S, W }
+	public enum RuntimePlatform { OSXEditor, WindowsPlayer, IPhonePlayer, Android }
+	public enum KeyCode { Escape, Space }
 
 	public static class SleepTimeout { public const int NeverSleep = -1; }
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1; } }
-	}
+	public class AsyncOperation : YieldInstruction { }
 
 	public static class Application
 	{
@@ -102,7 +98,6 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 		AssetBundle bundle;
 
-		public string url { get; private set; }
 		public string error { get; private set; }
 		public string text { get; private set; } = "";
 		public bool isDone { get { return true; } }
@@ -111,7 +106,6 @@ namespace UnityEngine
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			try
 			{
 				var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);

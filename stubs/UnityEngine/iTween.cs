@@ -34,8 +34,6 @@ public class iTween : MonoBehaviour
     {
         var table = new Hashtable(System.StringComparer.OrdinalIgnoreCase);
         if (args == null) return table;
-        if (args.Length % 2 != 0)
-            Debug.LogError("iTween.Hash: an odd number of arguments; the last one is ignored.");
         for (int i = 0; i + 1 < args.Length; i += 2)
             if (args[i] != null) table[args[i].ToString()] = args[i + 1];
         return table;
@@ -121,8 +119,7 @@ public class iTween : MonoBehaviour
             case Kind.Scale:
                 startVec = Read();
                 endVec = startVec;
-                string whole = kind == Kind.Move ? "position" : kind == Kind.Scale ? "scale" : "rotation";
-                if (args[whole] is Vector3 v)
+                if (kind != Kind.Rotate && args[kind == Kind.Move ? "position" : "scale"] is Vector3 v)
                 {
                     endVec = v;
                     axes[0] = axes[1] = axes[2] = true;
