@@ -63,8 +63,8 @@ public class DragonTigerMain : MonoBehaviour {
     private double tieBet;
     private double previousBet;
 
-    private List<int> previousBetAreas;
-    private List<int> previousBetChips;
+    private List<int> previousBetAreas = new List<int>();
+    private List<int> previousBetChips = new List<int>();
     private List<int> saveBetAreas;
     private List<int> saveBetChips;
 
@@ -272,8 +272,8 @@ public class DragonTigerMain : MonoBehaviour {
 
         int i = 0;
 
-        saveBetAreas = previousBetAreas;
-        saveBetChips = previousBetChips;
+        saveBetAreas = new List<int>(previousBetAreas);
+        saveBetChips = new List<int>(previousBetChips);
         totalBet = previousBet;
 
         // Place chips
