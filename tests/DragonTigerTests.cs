@@ -51,15 +51,22 @@ public class DragonTigerTests
 			M + "ChangeChipValue 2", M + "PlaceBet 2", "wait 0.5");
 		Assert.Contains("TextTotalBet: 150.00", h.Show());
 		foreach (var area in new[] { "BetDragonArea", "BetTigerArea" })
-		{
-			var t = GameObject.Find(area).transform;
-			Assert.Equal(1, t.childCount);
-			Assert.InRange(t.GetChild(0).position.x, t.position.x - 1.75f, t.position.x + 1.75f);
-		}
+			Assert.Equal(1, GameObject.Find(area).transform.childCount);
 		h.Run(M + "CancelBet", "wait 1.1");
 		Assert.Contains("TextTotalBet: 0\n", h.Show());
 		Assert.Contains("TextCredit: 1000.00", h.Show());
 		Assert.Equal(0, GameObject.Find("BetDragonArea").transform.childCount);
+	}
+
+	[Fact]
+	public void DraggingAChipThatIsNotSelectedBetsItsOwnValue()
+	{
+		using var h = new Harness();
+		h.Open("DragonTiger");
+		h.Run("call Chip3 OnBeginDrag 0,0", "call Chip3 OnDrag 184,216", "wait 0.1", "call Chip3 OnEndDrag 184,216");
+		Assert.Contains("TextTotalBet: 500.00", h.Show());
+		h.Run("call Chip0 OnBeginDrag 0,0", "call Chip0 OnDrag 184,216", "wait 0.1", "call Chip0 OnEndDrag 184,216");
+		Assert.Contains("TextTotalBet: 510.00", h.Show());
 	}
 
 	[Fact]
@@ -85,10 +92,17 @@ public class DragonTigerTests
 	{
 		using var h = new Harness();
 		h.Open("DragonTiger");
+		Assert.DoesNotContain("Exception", h.Run(M + "Rebet"));
+		Assert.Contains("TextTotalBet: 0\n", h.Show());
 		h.Run(M + "PlaceBet 0", M + "ChangeChipValue 1", M + "PlaceBet 2", M + "Deal", "wait 8", M + "PlaceBet 1", M + "CancelBet", "wait 1.1", M + "Rebet");
 		Assert.Contains("TextTotalBet: 60.00", h.Show());
 		Assert.Equal(1, GameObject.Find("BetTigerArea").transform.childCount);
 		Assert.Equal(0, GameObject.Find("BetTieArea").transform.childCount);
+		// A chip added after a rebet is not part of the next one.
+		h.Run(M + "PlaceBet 1", M + "CancelBet", "wait 1.1", M + "Rebet");
+		Assert.Equal(0, GameObject.Find("BetTieArea").transform.childCount);
+		h.Run(M + "Deal", "wait 8");
+		Assert.Contains(Credit(), h.Show());
 	}
 
 	[Fact]

@@ -33,14 +33,18 @@ namespace Host
 			guide.ButtonNext = Button("ButtonNext", guide.gameObject);
 			guide.ButtonPrevious = Button("ButtonPrevious", guide.gameObject).Off();
 
-			// The chips to pick and drag; placed chips slide from them.
+			// The chips to pick and drag, one toggle group; placed chips slide from them.
 			var chip = Table.Chip();
 			chip.AddComponent<Collider2D>().size = new Vector2(0.8f, 0.8f);
+			var group = canvas.AddComponent<ToggleGroup>();
 			main.ChipReferencePoint = new Transform[5];
 			for (int i = 0; i < 5; i++)
 			{
 				var toggle = Add<Toggle>("Chip" + i, canvas);
 				toggle.isOn = i == 0;
+				toggle.group = group;
+				int index = i;
+				toggle.onValueChanged.AddListener(on => { if (on) main.ChangeChipValue(index); });
 				var drag = toggle.gameObject.At(-3 + 1.5f * i, -4).AddComponent<DragonTigerDragChip>();
 				drag.ChipPrefab = chip;
 				drag.ChipIndex = i;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UI, event system, TextMesh Pro and scene management: components that keep their values; nothing is drawn.
 using System;
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems
@@ -65,7 +66,42 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		public bool isOn;
+		public class ToggleEvent
+		{
+			Action<bool> calls;
+			public void AddListener(Action<bool> call) { calls += call; }
+			public void Invoke(bool value) { calls?.Invoke(value); }
+		}
+
+		bool on;
+		ToggleGroup inGroup;
+		public ToggleEvent onValueChanged = new ToggleEvent();
+
+		public ToggleGroup group
+		{
+			get { return inGroup; }
+			set { inGroup = value; value.toggles.Add(this); }
+		}
+
+		/// <summary>A change fires onValueChanged; turning on first turns the group's others off.</summary>
+		public bool isOn
+		{
+			get { return on; }
+			set
+			{
+				if (on == value) return;
+				on = value;
+				if (on && inGroup != null)
+					foreach (var t in inGroup.toggles)
+						if (t != this) t.isOn = false;
+				onValueChanged.Invoke(on);
+			}
+		}
+	}
+
+	public class ToggleGroup : UIBehaviour
+	{
+		internal readonly List<Toggle> toggles = new List<Toggle>();
 	}
 
 	public class InputField : Selectable
