@@ -134,7 +134,7 @@ public class SlotMachineController : MonoBehaviour {
 		
 	/// <summary>
 	/// Ignored while a spin is in progress; spinning stays true until CheckWin finishes or a
-	/// connection failure resets it.
+	/// connection failure or a reply without a result resets it.
 	/// </summary>
 	public void PlaceBet(){
 		if(spinning){
@@ -616,6 +616,7 @@ public class SlotMachineController : MonoBehaviour {
 					EffectController.SendMessage("HideInfo", false);
 				}
 				middleEnable = true;
+				spinning = false;
 
 			}else{
 				if(res["winamt"] != null){

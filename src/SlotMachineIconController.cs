@@ -50,7 +50,7 @@ public class SlotMachineIconController : MonoBehaviour {
 		//hide background animation
 		BackgroundASP.enabled = false;
 
-		icon.uvRect = new Rect (0, icon.uvRect.y, 0.25f, 0.25f);  
+		MainSprite.uvRect = new Rect (0, MainSprite.uvRect.y, MainSprite.uvRect.width, MainSprite.uvRect.height);  
 	}
 
 	private IEnumerator Animate(){

@@ -385,7 +385,7 @@ public class SlotMachineMainController : MonoBehaviour {
 	{
 		// Stops the coroutine that would otherwise call DisplayResult again after its own 2.25 s
 		// wait.
-		StopCoroutine (DelayStopAfterSpin ());
+		StopCoroutine ("DelayStopAfterSpin");
 		string[] array = result.Split (new char[] { ',' });
 
 		for (int i = 0; i < TotalReel; i++)
@@ -582,6 +582,8 @@ public class SlotMachineMainController : MonoBehaviour {
 	#region ServerResult
 	public void ServerResult(string r)
 	{
+		if(LoadingController.Instance())
+			LoadingController.Instance().HideLoading();
 		// The handler is removed before the reply is parsed, so each request gets exactly one
 		// callback and a later reply is not handled twice.
 		SlotMachineApiController.myCallback -= new SlotMachineApiController.Callback (ServerResult);

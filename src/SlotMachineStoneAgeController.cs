@@ -328,7 +328,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
 			}
 			if(EffectController != null)
             {
-                EffectController.SendMessage("WinCredit", winAmount);
+                EffectController.SendMessage("WinCredit", new object[] { winAmount, 2.5f });
             }
            
 			yield return new WaitForSeconds(2.5f);
@@ -634,8 +634,8 @@ public class SlotMachineStoneAgeController : MonoBehaviour
                 Application.LoadLevelAsync("Login");
                 return;
             }
-            // A missing or null displayresult marks the initial history reply sent from Start,
-            // which restores the table instead of spinning.
+            // A missing or null displayresult marks the initial history reply sent from Start or a
+            // refused spin, which restores the table instead of spinning.
             if (slotArcadeResult.ContainsKey("displayresult"))
             {
                 if (slotArcadeResult["displayresult"] != null)
@@ -740,6 +740,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
                     EffectController.SendMessage("HideInfo", false);
                 }
                 middleEnable = true;
+                spinning = false;
             }
             else
             {

@@ -41,6 +41,19 @@ public class SlotMainTests
 	}
 
 	[Fact]
+	public void EntryFromTheLobbyHidesTheLoadingOverlay()
+	{
+		using var h = new Harness();
+		SlotMachineApiController.myCallback = null;
+		h.Login();
+		for (int i = 0; i < 4; i++)
+			h.Run("call ContentRotation TweenRight", "wait 2");
+		h.Run("call GameSelectionScript LoadGame", "wait 2");
+		Assert.Contains("scene: SlotMachine3KD", h.Show());
+		Assert.DoesNotContain("TextLoading", h.Show());
+	}
+
+	[Fact]
 	public void StakeShowsTotalAndLinesInPlay()
 	{
 		using var h = Open("SlotMachineJY");
@@ -118,12 +131,12 @@ public class SlotMainTests
 		Assert.True(Rounds(h.Run("wait 15")) <= 1);
 	}
 
-	[Fact]
-	public void ManualStopEndsTheDelayedStop()
+	[Theory, InlineData("ButtonCenterPressed"), InlineData("DisplayResult")]
+	public void ManualStopEndsTheDelayedStop(string stop)
 	{
 		using var h = Open("SlotMachineJY");
-		// A second press stops the spin before the stop button shows; the delayed stop must not show it again.
-		h.Run(Main + "ButtonCenterPressed", "wait 0.1", Main + "ButtonCenterPressed", "wait 0.5");
+		// A second press (or DisplayResult itself) stops the spin before the stop button shows; the delayed stop must not show it again.
+		h.Run(Main + "ButtonCenterPressed", "wait 0.1", Main + stop, "wait 0.5");
 		Assert.False(Active("ButtonStopSpin"));
 		h.Run("wait 3");
 		Assert.Contains("TextInfo: Win Line : 2,7,8,11", h.Show());

@@ -79,23 +79,52 @@ public class SlotTests
 		Assert.Contains("TextBalance: " + balance + "\n", h.Show());
 	}
 
+	/// <summary>The symbols stay while the winning lines tick; the next spin rewinds each animation strip.</summary>
 	[Theory, InlineData(SM, 3.5f), InlineData(SA, 5f)]
-	public void ReelsStopInOrderOnTheServersSymbols(string scene, float stopped)
+	public void ReelsStopInOrderOnTheServersSymbolsAndKeepThemThroughTheWinLines(string scene, float stopped)
 	{
 		using var h = Open(scene);
 		h.Run($"call {C(scene)} PlaceBet", "wait 1");
 		Assert.All(Enumerable.Range(0, 5), j => Assert.True(Uv(Column(j)[2]).x < 0));
-		h.Run("wait " + (stopped - 1));
 		var grid = Regex.Matches(h.Log, "\"displayresult\": ?\"([^\"]+)\"").Last().Groups[1].Value.Split(',');
 		dynamic c = Go(C(scene)).GetComponent(C(scene));
-		for (int j = 0; j < 5; j++)
-			for (int p = 0; p < 3; p++)
-			{
-				int code = c.ConvertToNum(grid[j + 5 * (2 - p)]);
-				var icon = Column(j)[p + 1];
-				Assert.Equal(new Rect(0.25f * (code % 4), 0.25f * (code / 4), 0.25f, 0.25f), Uv(icon));
-				Assert.Equal((p - 1) * 100, ((RectTransform)icon.transform).anchoredPosition.y);
-			}
+		foreach (var wait in new[] { stopped - 1, Round(scene) - stopped + 1 })
+		{
+			h.Run("wait " + wait);
+			for (int j = 0; j < 5; j++)
+				for (int p = 0; p < 3; p++)
+				{
+					int code = c.ConvertToNum(grid[j + 5 * (2 - p)]);
+					var icon = Column(j)[p + 1];
+					Assert.Equal(new Rect(0.25f * (code % 4), 0.25f * (code / 4), 0.25f, 0.25f), Uv(icon));
+					Assert.Equal((p - 1) * 100, ((RectTransform)icon.transform).anchoredPosition.y);
+				}
+		}
+		// The next spin stops the animations mid-strip, rewinding each strip.
+		h.Run("wait 0.2", $"call {C(scene)} PlaceBet", "wait 0.1");
+		Assert.All(Enumerable.Range(0, 5).SelectMany(Column), i => Assert.Equal(0, i.MainSprite.uvRect.x));
+	}
+
+	[Theory, InlineData(SM), InlineData(SA)]
+	public void RefusedSpinLeavesTheReelsFreeForASmallerStake(string scene)
+	{
+		using var h = new Harness();
+		SlotMachineApiController.myCallback = null;
+		h.Login("low", "low123");
+		string c = C(scene);
+		h.Run("load " + scene, "wait 1", $"call {c} MaxBet", $"call {c} PlaceBet", "wait 1");
+		Assert.Contains("ErrorText: Insufficient balance.", h.Show());
+		var log = h.Run($"call {c} AddLine -100", $"call {c} AddBet -100", $"call {c} PlaceBet", "wait 1");
+		Assert.Matches("\"displayresult\": ?\"", log);
+	}
+
+	[Fact]
+	public void StoneAgeWinBannerCountsUpToTheWin()
+	{
+		using var h = Open(SA);
+		var log = h.Run($"call {C(SA)} PlaceBet", "wait " + Round(SA));
+		Assert.DoesNotContain("Exception", log);
+		Assert.Equal("$ 66", Go("EffectController").GetComponent<SlotMachineEffect>().AnimationWinText.text);
 	}
 
 	[Theory, InlineData(SM, "SlotMachineReelControllerv2"), InlineData(SA, "SlotMachineStoneReelController")]
