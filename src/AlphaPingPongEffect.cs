@@ -23,7 +23,7 @@ public class AlphaPingPongEffect : MonoBehaviour
 		if(tweenToMin) 
 		{
 			tweenTimer += Time.deltaTime;
-			Color tweenColor = new Color(1f, 1f, 1f, Mathf.Lerp(alpha,minAlpha, tweenTimer));
+			Color tweenColor = new Color(img.color.r, img.color.g, img.color.b, Mathf.Lerp(alpha,minAlpha, tweenTimer));
 			img.color = tweenColor ;
 			if(img.color.a <= minAlpha) 
 			{
@@ -36,7 +36,7 @@ public class AlphaPingPongEffect : MonoBehaviour
 		if(!tweenToMin) 
 		{
 			tweenTimer += Time.deltaTime;
-			Color tweenColor = new Color(1f, 1f, 1f, Mathf.Lerp(alpha,maxAlpha, tweenTimer));
+			Color tweenColor = new Color(img.color.r, img.color.g, img.color.b, Mathf.Lerp(alpha,maxAlpha, tweenTimer));
 			img.color = tweenColor ;
 			if(img.color.a >= maxAlpha) 
 			{

@@ -64,22 +64,28 @@ public class ContentScript : MonoBehaviour
 		{
 			contentRotScript.gameSelect.SelectGame(gameID) ; // able to load game
 			contentRotScript.gameSelect.Selected(true) ;
-			for(int i = 0 ; i < transform.childCount; i++)
+			for(int i = 0 ; i < transform.GetComponentsInChildren<SpriteRenderer>().Length; i++)
 				transform.GetComponentsInChildren<SpriteRenderer>()[i].color = Color.white ;
 		}
 		if(other.name == "SpriteCollider") 
+		{
+			CancelInvoke("IncreaseAlpha") ;
 			InvokeRepeating("ReduceAlpha", 0, 0.1f) ;
+		}
 	}
 
 	void OnTriggerExit(Collider other) 
 	{
 		if(other.name == "FrontCollider") 
 		{
-			for(int i = 0 ; i < transform.childCount; i++) 
+			for(int i = 0 ; i < transform.GetComponentsInChildren<SpriteRenderer>().Length; i++) 
 				transform.GetComponentsInChildren<SpriteRenderer>()[i].color = Color.grey ;
 		}
 		if(other.name == "SpriteCollider") 
+		{
+			CancelInvoke("ReduceAlpha") ;
 			InvokeRepeating("IncreaseAlpha", 0 , 0.1f) ;
+		}
 	}
 	IEnumerator StopInvoke(string functionName, float timer) 
 	{
@@ -91,7 +97,7 @@ public class ContentScript : MonoBehaviour
 	{
 		Color temp = transform.GetComponentInChildren<SpriteRenderer>().color ;
 		temp.a -= 0.25f ;
-		for(int i = 0 ; i < transform.childCount; i++) 
+		for(int i = 0 ; i < transform.GetComponentsInChildren<SpriteRenderer>().Length; i++) 
 		{
 			transform.GetComponentsInChildren<SpriteRenderer>()[i].color = temp ;
 		}
@@ -103,7 +109,7 @@ public class ContentScript : MonoBehaviour
 	{
 		Color temp = transform.GetComponentInChildren<SpriteRenderer>().color ;
 		temp.a += 0.25f ;
-		for(int i = 0 ; i < transform.childCount; i++) 
+		for(int i = 0 ; i < transform.GetComponentsInChildren<SpriteRenderer>().Length; i++) 
 		{
 			transform.GetComponentsInChildren<SpriteRenderer>()[i].color = temp ;
 		}

@@ -26,7 +26,7 @@ public class ErrorNoticeController : MonoBehaviour
 		iTween.Stop(gameObject);
 		Mask.sizeDelta = new Vector2(0, Mask.sizeDelta.y);
 		
-		StopCoroutine(RemoveError());
+		StopCoroutine("RemoveError");
 		ErrorText.text = e;
 		iTween.ValueTo(gameObject, iTween.Hash("from", Mask.sizeDelta.x, "to", ErrorText.preferredWidth + 5, "onupdate", "UpdateMaskWidth", "time", 0.25f, "easetype", "linear", "oncomplete", "Done"));
 	}
@@ -38,7 +38,7 @@ public class ErrorNoticeController : MonoBehaviour
 
 	void Done()
 	{
-		StartCoroutine(RemoveError());
+		StartCoroutine("RemoveError");
 	}
 
 	IEnumerator RemoveError()

@@ -17,13 +17,13 @@ public class ExplosionAtPosition : MonoBehaviour
 	{
 		if(Input.GetKeyDown(KeyCode.Space)) 
 		{
-			Collider[] colls = Physics.OverlapSphere(transform.localPosition, explodeRad) ;
+			Collider[] colls = Physics.OverlapSphere(transform.position, explodeRad) ;
 			foreach(Collider col in colls) 
 			{
 				Rigidbody rb2 = col.GetComponent<Rigidbody>() ;
 				if(rb2 != null) 
 				{
-					rb2.AddExplosionForce(explodePower, transform.localPosition,explodeRad, 0.0f, ForceMode.Impulse) ;
+					rb2.AddExplosionForce(explodePower, transform.position,explodeRad, 0.0f, ForceMode.Impulse) ;
 				}
 			}
 		}

@@ -161,16 +161,16 @@ public class GameSelectionScript : MonoBehaviour
 				if(int.Parse(authresult["kick"]) == 1)
 				{
 					Application.LoadLevelAsync("Login") ;
-					if(authresult["kick"] == null)
-						ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.") ;
+					if(authresult["kickMsg"] == null)
+						return "You have been kicked, kick reason not specify." ;
 					else 
 					{
 						if(authresult["kickMsg"] == string.Empty)
-							ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.") ;
+							return "You have been kicked, kick reason not specify." ;
 						else 
 						{
 							print (authresult["kickMsg"]) ;
-							ErrorNoticeController.Instance.DisplayError(authresult["kickMsg"]) ;
+							return authresult["kickMsg"] ;
 						}
 					}
 				}
@@ -217,7 +217,7 @@ public class GameSelectionScript : MonoBehaviour
 				return "Server error, please contact admin" ;
 			}
 			if(authresult["balance"].Length > 0)
-				MainController.Instance().balance = float.Parse(authresult["balance"]) ;
+				MainController.Instance().balance = double.Parse(authresult["balance"], System.Globalization.CultureInfo.InvariantCulture) ;
 			else 
 			{
 				print ("balance length is 0!");

@@ -57,7 +57,7 @@ public class LoginScript : MonoBehaviour
 		if(PlayerPrefs.HasKey(PlayerPrefRememberMe)) 
 		{
 			ToggleRemember.isOn = true ;
-			string[] t = PlayerPrefs.GetString(PlayerPrefRememberMe).Split(new char[1]{'#'}) ; 
+			string[] t = PlayerPrefs.GetString(PlayerPrefRememberMe).Split(new char[1]{'#'}, 2) ; 
 			InputUsername.text = t[0] ;
 			InputPassword.text = t[1] ;
 		}
@@ -119,7 +119,7 @@ public class LoginScript : MonoBehaviour
 		{
 			if(PlayerPrefs.HasKey(PlayerPrefRememberMe)) 
 			{
-				string[] s = PlayerPrefs.GetString(PlayerPrefRememberMe).Split(new char[1]{'#'}) ;
+				string[] s = PlayerPrefs.GetString(PlayerPrefRememberMe).Split(new char[1]{'#'}, 2) ;
 				if(s[0] != InputUsername.text || s[1] != InputPassword.text) 
 				{
 					ToggleRemember.isOn = false ;
@@ -186,7 +186,7 @@ public class LoginScript : MonoBehaviour
 	void CheckCurrentDevice() 
 	{
 		// 1440 / 810 ; 1280 / 720 ; iPhone 6 2.04
-		if(Screen.currentResolution.width / Screen.currentResolution.height >= 1.5f )
+		if((float)Screen.currentResolution.width / Screen.currentResolution.height >= 1.5f )
 		{
 			MainController.Instance().currentDevice = 0 ;
 		}

@@ -193,7 +193,7 @@ public class MainController : MonoBehaviour
 				print ("balance not found!");
 				return "Server error, please contact admin";
 			}else if( aAuth ["balance"].Length > 0) {
-				Instance ().balance = double.Parse(aAuth ["balance"]);
+				Instance ().balance = double.Parse(aAuth ["balance"], System.Globalization.CultureInfo.InvariantCulture);
 			}else {
 				print ("balance length is 0!");
 				return "Server error, please contact admin";
@@ -208,6 +208,8 @@ public class MainController : MonoBehaviour
 				print ("ucurrency length is 0!");
 				return "Server error, please contact admin";
 			}
+		}else {
+			sErr = "Server error, please contact admin";
 		}
 
 

@@ -4,27 +4,25 @@ using System.Collections;
 public class SpriteCollider : MonoBehaviour 
 {
 	public int colliderId ;
-	GameObject trigObj ;
 
 	void OnTriggerEnter(Collider other) 
 	{
-		trigObj = other.gameObject ;
-		StartCoroutine(ReduceAlpha(trigObj.transform.GetComponentInChildren<SpriteRenderer>().color)) ;
+		StartCoroutine(ReduceAlpha(other.gameObject, other.transform.GetComponentInChildren<SpriteRenderer>().color)) ;
 		Debug.Log("hihi") ;
 	}
 
-	IEnumerator ReduceAlpha(Color col) 
+	IEnumerator ReduceAlpha(GameObject trigObj, Color col) 
 	{
 		Color temp = col ;
 		yield return new WaitForSeconds(0.1f) ;
 		temp.a = 0.5f ;
-		for(int i = 0 ; i < trigObj.transform.childCount; i++) 
+		for(int i = 0 ; i < trigObj.GetComponentsInChildren<SpriteRenderer>().Length; i++) 
 		{
 			trigObj.GetComponentsInChildren<SpriteRenderer>()[i].color = temp ;
 		}
 		yield return new WaitForSeconds(0.3f) ;
 		temp.a = 0.0f ;
-		for(int i = 0 ; i < trigObj.transform.childCount; i++) 
+		for(int i = 0 ; i < trigObj.GetComponentsInChildren<SpriteRenderer>().Length; i++) 
 		{
 			trigObj.GetComponentsInChildren<SpriteRenderer>()[i].color = temp ;
 		}
@@ -33,24 +31,23 @@ public class SpriteCollider : MonoBehaviour
 	void OnTriggerExit(Collider other) 
 	{
 		Debug.Log("bye") ;
-		StartCoroutine(IncreaseAlpha(trigObj.transform.GetComponentInChildren<SpriteRenderer>().color)) ;
+		StartCoroutine(IncreaseAlpha(other.gameObject, other.transform.GetComponentInChildren<SpriteRenderer>().color)) ;
 	}
 
-	IEnumerator IncreaseAlpha(Color col) 
+	IEnumerator IncreaseAlpha(GameObject trigObj, Color col) 
 	{
 		Color temp = col ;
 		yield return new WaitForSeconds(0.1f) ;
 		temp.a = 0.5f ;
-		for(int i = 0 ; i < trigObj.transform.childCount; i++) 
+		for(int i = 0 ; i < trigObj.GetComponentsInChildren<SpriteRenderer>().Length; i++) 
 		{
 			trigObj.GetComponentsInChildren<SpriteRenderer>()[i].color = temp ;
 		}
 		yield return new WaitForSeconds(0.3f) ;
 		temp.a = 1f ;
-		for(int i = 0 ; i < trigObj.transform.childCount; i++) 
+		for(int i = 0 ; i < trigObj.GetComponentsInChildren<SpriteRenderer>().Length; i++) 
 		{
 			trigObj.GetComponentsInChildren<SpriteRenderer>()[i].color = temp ;
 		}
-		trigObj = null ;
 	}
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,6 +16,7 @@ public class LobbyTests
 		h.Run("wait 0.2");
 		Assert.Equal("Login", Engine.CurrentScene);
 		Assert.Contains("LabelVersion: v1.0d", h.Show());
+		Assert.Equal(MainController.MobilePhone, MainController.Instance().currentDevice);
 	}
 
 	[Fact]
@@ -25,6 +27,22 @@ public class LobbyTests
 		Assert.Equal("GameContent", Engine.CurrentScene);
 		Assert.Contains("TextUsername: demo", h.Show());
 		Assert.Contains("TextBalance: 1000.00", h.Show());
+	}
+
+	[Fact]
+	public void CommaLocaleReadsTheBalance()
+	{
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			using var h = new Harness();
+			h.Login();
+			Assert.Contains("TextBalance: 1000,00", h.Show());
+			h.Run("call GameSelectionScript LoadGame", "wait 1");
+			Assert.Contains("CreditText: 1000,00", h.Show());
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
@@ -151,12 +169,25 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void TilesFadeBackAfterQuickTurns()
+	{
+		using var h = new Harness();
+		h.Login();
+		Host.Build.Obj("Label", GameObject.Find("Game4"));
+		string log = h.Run("call ContentRotation TweenLeft", "wait 0.5", "call ContentRotation TweenLeft", "wait 3");
+		Assert.DoesNotContain("Exception", log);
+		for (int id = 1; id <= 9; id++)
+			Assert.Equal(1f, GameObject.Find("Game" + id).GetComponentInChildren<SpriteRenderer>().color.a);
+	}
+
+	[Fact]
 	public void AssignPlayerDataErrors()
 	{
 		using var h = new Harness();
 		string Reply(string fields) => MainController.AssignPlayerData("{\"authResult\":{\"kick\":\"0\",\"die\":\"0\",\"error\":null," + fields + "}}");
 		Assert.Equal("You have been kicked, kick reason not specify.", MainController.AssignPlayerData("{\"authResult\":{\"kick\":\"1\",\"kickMsg\":\"\"}}"));
 		Assert.Equal("Bye", MainController.AssignPlayerData("{\"authResult\":{\"kick\":\"1\",\"kickMsg\":\"Bye\"}}"));
+		Assert.Equal("Server error, please contact admin", MainController.AssignPlayerData("{}"));
 		Assert.Equal("update", MainController.AssignPlayerData("{\"authResult\":{\"kick\":\"2\",\"androidLinkUrl\":\"a\",\"iosLinkUrl\":\"i\"}}"));
 		Assert.Equal("a", MainController.Instance().DownloadLink);
 		Assert.Equal("The game is offline.", MainController.AssignPlayerData("{\"authResult\":{\"kick\":\"0\",\"die\":\"1\"}}"));
@@ -182,5 +213,8 @@ public class LobbyTests
 		Assert.Equal("Server error, please contact admin", Auth("\"gameid\":\"2\",\"balance\":\"\""));
 		Assert.Equal("", Auth("\"gameid\":\"2\",\"balance\":\"7.5\""));
 		Assert.Equal(7.5, MainController.Instance().balance);
+		Assert.Equal("", Auth("\"gameid\":\"2\",\"balance\":\"1234567.89\""));
+		Assert.Equal(1234567.89, MainController.Instance().balance);
+		Assert.Equal("Bye", (string)authenticate.Invoke(select, new object[] { "{\"gameAuth\":{\"kick\":\"1\",\"kickMsg\":\"Bye\",\"die\":\"0\",\"error\":null,\"gameid\":\"2\",\"balance\":\"1\"}}", 2 }));
 	}
 }

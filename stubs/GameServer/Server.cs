@@ -229,7 +229,7 @@ public partial class Server : IDisposable
         var p = Session(f);
         if (p == null)
         {
-            // The lobby goes on past a kick to read error and gameid, so the kick's text is also the error.
+            // A kick carries its text as the error too.
             Kick(b);
             b["error"] = b["kickMsg"];
             return Wrap("gameAuth", b);
