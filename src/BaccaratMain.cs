@@ -772,7 +772,12 @@ public class BaccaratMain : MonoBehaviour {
 		}
 		if (s.IndexOf("connectionfail") > -1)
 		{	
+			// Deal's stake goes back to the credit; the chips stay, so Deal can send them again (none
+			// are down when the history request from Start fails).
+			playerCredit += totalBet;
 			EventSystem.SetActive(true);			
+			CancelButton.SetActive (totalBet > 0);
+			DealButton.SetActive (totalBet > 0);
 			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
 			return;
 		}
@@ -894,6 +899,8 @@ public class BaccaratMain : MonoBehaviour {
 		else
 		{				
 			ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
+			playerCredit += totalBet;
+			EventSystem.SetActive (true);
 			CancelButton.SetActive (true);
 			DealButton.SetActive (true);
 		}

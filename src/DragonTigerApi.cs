@@ -69,6 +69,7 @@ public class DragonTigerApi : MonoBehaviour
             {
                 currentRetry++;
                 print("Fail, retrying " + currentRetry + " time.");
+                www.Dispose();
                 StartCoroutine("PostWWW", form);
             }
             else
@@ -81,13 +82,13 @@ public class DragonTigerApi : MonoBehaviour
         }
         else
         {
-            // The counter resets and the request is disposed only when a callback is set.
+            // The counter resets only when a callback is set.
             if (myCallback != null)
             {
                 myCallback(www.text);
                 this.currentRetry = 0;
-                www.Dispose();
             }
+            www.Dispose();
         }
     }
 }

@@ -32,10 +32,10 @@ public class DragonTigerBetButton : MonoBehaviour
         int rx = UnityEngine.Random.Range(0, MaxWidth);
         int ry = UnityEngine.Random.Range(0, MaxHeight);
 
-        // Centres the random spread on the button, e.g. MaxWidth 100 and rx 30 gives x =
-        // position.x - 20.
-        iTween.MoveTo(chip, iTween.Hash("x", (this.transform.position.x - MaxWidth * 0.5f) + rx,
-                                             "y", (this.transform.position.y - MaxHeight * 0.5f) + ry,
+        // Centres the random spread on the button, in its local space as the chip is its child, e.g.
+        // MaxWidth 100 and rx 30 gives local x = -20.
+        iTween.MoveTo(chip, iTween.Hash("x", -MaxWidth * 0.5f + rx,
+                                             "y", -MaxHeight * 0.5f + ry,
                                              "z", 0, "islocal", true, "time", 0.25f, "easetype", "linear"));
     }
 

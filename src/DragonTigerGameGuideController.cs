@@ -20,6 +20,7 @@ public class DragonTigerGameGuideController : MonoBehaviour
     public void Open()
     {
         currentPage = 0;
+        ButtonNext.SetActive(Page.Length > 1);
         // A zero step redraws page 0 and sets the buttons without moving.
         NextPage(0);
     }

@@ -463,8 +463,8 @@ public class DragonTigerMain : MonoBehaviour {
 
     void ResultGenerator(int r) {
         while (true) {
-            tigerPoint = UnityEngine.Random.Range(1, 13);
-            dragonPoint = UnityEngine.Random.Range(1, 13);
+            tigerPoint = UnityEngine.Random.Range(1, 14);
+            dragonPoint = UnityEngine.Random.Range(1, 14);
             if (r == 1 && tigerPoint > dragonPoint) {
                 break;
             } else if (r == 2) {
@@ -585,6 +585,8 @@ public class DragonTigerMain : MonoBehaviour {
             LoadingController.Instance().HideLoading();
 
         if (s.IndexOf("connectionfail") > -1) {
+            // Deal's stake goes back to the credit; the chips stay, so Deal can send them again.
+            playerCredit += totalBet;
             EventSystem.SetActive(true);
             ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
             return;
@@ -668,6 +670,8 @@ public class DragonTigerMain : MonoBehaviour {
             return;
         }
 
+        playerCredit += totalBet;
+        EventSystem.SetActive(true);
         ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
     }
 

@@ -32,8 +32,8 @@ public class SicboAudioController : MonoBehaviour {
             total += t[i];
         }
         yield return new WaitForSeconds(1f);
-        // Index 1 (big) when the total is over half the maximum. With three dice that means 10 or
-        // more.
-        SourceEffect.PlayOneShot(SmallBig[total > (t.Length * 6 * 0.5f) ? 1 : 0]);
+        // Index 1 (big) when the total is over the dice's mean, 3.5 a die. With three dice that
+        // means 11 or more.
+        SourceEffect.PlayOneShot(SmallBig[total > (t.Length * 3.5f) ? 1 : 0]);
     }
 }

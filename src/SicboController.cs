@@ -120,8 +120,8 @@ public class SicboController : MonoBehaviour {
         print("total " + total);
         // Every matching button's GetPayout runs whether or not it was bet on, so unbet buttons
         // add 0 but still play Win.
-        print(Board.GetBigSmall((total > result.Length * 6 * 0.5f) ? 1 : 0).GetPayout());
-        totalWin += Board.GetBigSmall((total > result.Length * 6 * 0.5f) ? 1 : 0).GetPayout();
+        print(Board.GetBigSmall((total > result.Length * 3.5f) ? 1 : 0).GetPayout());
+        totalWin += Board.GetBigSmall((total > result.Length * 3.5f) ? 1 : 0).GetPayout();
 
         //check triple
         bool triple = true;

@@ -69,6 +69,21 @@ public class BaccaratTests
 	}
 
 	[Fact]
+	public void DealThatGetsNoRoundLeavesCancelAndDealUsable()
+	{
+		using var h = new Harness();
+		h.Open("Baccarat");
+		h.Server.Dispose();
+		// The reply has no result block.
+		h.Run(M + "PlaceBet 0", M + "Deal", M + "ReturnedResult {}", "wait 1");
+		Assert.Contains("ErrorText: Server error, please contact admin", h.Show());
+		Assert.NotNull(GameObject.Find("EventSystem"));
+		h.Run(M + "Deal", "wait 1");
+		Assert.Contains("ErrorText: Unable to connect to the server.", h.Show());
+		Assert.All(new[] { "EventSystem", "CancelButton", "DealButton" }, o => Assert.NotNull(GameObject.Find(o)));
+	}
+
+	[Fact]
 	public void HistoryGuideAndExit()
 	{
 		using var h = new Harness();

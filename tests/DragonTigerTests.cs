@@ -51,7 +51,13 @@ public class DragonTigerTests
 			M + "ChangeChipValue 2", M + "PlaceBet 2", "wait 0.5");
 		Assert.Contains("TextTotalBet: 150.00", h.Show());
 		foreach (var area in new[] { "BetDragonArea", "BetTigerArea" })
-			Assert.Equal(1, GameObject.Find(area).transform.childCount);
+		{
+			var a = (RectTransform)GameObject.Find(area).transform;
+			Assert.Equal(1, a.childCount);
+			// The chip settles on its area, whose 3.5 by 3 box is centred on the area's position.
+			Vector3 off = a.GetChild(0).position - a.position;
+			Assert.True(Mathf.Abs(off.x) <= a.sizeDelta.x / 2 && Mathf.Abs(off.y) <= a.sizeDelta.y / 2, area + " chip at " + a.GetChild(0).position);
+		}
 		h.Run(M + "CancelBet", "wait 1.1");
 		Assert.Contains("TextTotalBet: 0\n", h.Show());
 		Assert.Contains("TextCredit: 1000.00", h.Show());
@@ -85,6 +91,21 @@ public class DragonTigerTests
 		Assert.Contains(Credit(), h.Show());
 		Assert.Contains("TextTotalBet: 0\n", h.Show());
 		Assert.Equal(r + "0000000000000", Icons());
+	}
+
+	[Fact]
+	public void DealThatGetsNoRoundGivesTheStakeBackAndFreesTheTable()
+	{
+		using var h = new Harness();
+		h.Open("DragonTiger");
+		h.Server.Dispose();
+		h.Run(M + "PlaceBet 0", M + "PlaceBet 2", M + "Deal", "wait 1");
+		Assert.Contains("ErrorText: Unable to connect to the server.", h.Show());
+		// Dealt again, the reply has no result block.
+		h.Run(M + "Deal", M + "ReturnedResult {}", "wait 1");
+		Assert.NotNull(GameObject.Find("EventSystem"));
+		h.Run(M + "CancelBet", "wait 1.1");
+		Assert.Contains("TextCredit: 1000.00", h.Show());
 	}
 
 	[Fact]
@@ -126,6 +147,9 @@ public class DragonTigerTests
 		Assert.Null(GameObject.Find("ButtonPrevious"));
 		h.Run(M + "CloseGameGuide", M + "DisplayGuide");
 		Assert.NotNull(GameObject.Find("GameGuide"));
+		// Closed on the last page and opened again, the guide can step forward.
+		h.Run("call GameGuide NextPage 1", "call GameGuide NextPage 1", M + "CloseGameGuide", M + "DisplayGuide", "call GameGuide Open");
+		Assert.NotNull(GameObject.Find("ButtonNext"));
 	}
 
 	[Fact]

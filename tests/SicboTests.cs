@@ -102,7 +102,7 @@ public class SicboTests
 		using var h = Open();
 		var rows = new (string bet, int[] dice, int win)[]
 		{
-			("Small", new[] { 1, 2, 3 }, 200), ("Big", new[] { 3, 5, 6 }, 200), ("Triple4", new[] { 4, 4, 4 }, 18100), ("AnyTriple", new[] { 4, 4, 4 }, 3100),
+			("Small", new[] { 1, 2, 3 }, 200), ("Small", new[] { 2, 3, 5 }, 200), ("Big", new[] { 3, 5, 6 }, 200), ("Triple4", new[] { 4, 4, 4 }, 18100), ("AnyTriple", new[] { 4, 4, 4 }, 3100),
 			("Double4", new[] { 4, 4, 4 }, 1100), ("Total14", new[] { 3, 5, 6 }, 1300), ("AnyTwo3-6", new[] { 6, 3, 5 }, 600), ("AnyOne4", new[] { 4, 4, 4 }, 600),
 		};
 		var paid = new List<string>();
