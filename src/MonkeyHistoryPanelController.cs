@@ -26,7 +26,7 @@ public class MonkeyHistoryPanelController : MonoBehaviour
 		
 		float y = PanelPrefab.GetComponent<RectTransform>().rect.height;
 
-		string [] sData = h.Split('|');
+		string [] sData = System.Array.FindAll(h.Split('|'), s => s.Length >= 3);
 		for(int i = 0; i < sData.Length; i++)
 		{
 			if(sData[i].Length < 3) 

@@ -196,7 +196,7 @@ public class MonkeyMain : MonoBehaviour {
 			var keyValuePairs = JsonConvert.DeserializeObject<Dictionary<string,string>>(jsonSerializer["auth"].ToString());
 				
 			if(keyValuePairs.ContainsKey("kick") && Int32.Parse(keyValuePairs["kick"]) == 1){
-				if(keyValuePairs["kickMsg"] == null || keyValuePairs["kickMsg"] == string.Empty){
+				if(!keyValuePairs.ContainsKey("kickMsg") || keyValuePairs["kickMsg"] == null || keyValuePairs["kickMsg"] == string.Empty){
 					print("Kick reason not specify!");
 					ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
 				}else{
@@ -687,21 +687,21 @@ public class MonkeyMain : MonoBehaviour {
 			}
 
 			// die = 1 means the game is offline, and the player is sent back to the lobby scene.
-			if(keyValuePairs["die"] != null && Int32.Parse(keyValuePairs["die"]) == 1){
+			if(keyValuePairs.ContainsKey("die") && keyValuePairs["die"] != null && Int32.Parse(keyValuePairs["die"]) == 1){
 				print("Game is dead!");
 				ErrorNoticeController.Instance.DisplayError("Game is offline");
 				Application.LoadLevelAsync("GameContent");
 				return;
 			}
 
-			if(keyValuePairs["error"] != null){
+			if(keyValuePairs.ContainsKey("error") && keyValuePairs["error"] != null){
 				print(keyValuePairs["error"]);
 				ErrorNoticeController.Instance.DisplayError(keyValuePairs["error"]);
 			}
 			
 			// A kick returns the player to login, with the server's message if one is given.
 			if(keyValuePairs.ContainsKey("kick") && Int32.Parse(keyValuePairs["kick"]) == 1){
-				if(keyValuePairs["kickMsg"] == string.Empty || keyValuePairs["kickMsg"] == null){
+				if(!keyValuePairs.ContainsKey("kickMsg") || keyValuePairs["kickMsg"] == string.Empty || keyValuePairs["kickMsg"] == null){
 					print("Kick reason not specify!");
 					ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
 				}else{

@@ -40,7 +40,7 @@ public class MonkeyResultController : MonoBehaviour {
         JackpotSprite.gameObject.SetActive(true);
         Jackpot.gameObject.SetActive(false);
         JackpotSprite.fillAmount = 0;
-        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 1, "easytype", "linear","onupdate","UpdateFillAmountJackpot"));
+        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 1, "easetype", "linear","onupdate","UpdateFillAmountJackpot"));
         yield return new WaitForSeconds(1);
         Jackpot.gameObject.SetActive(true);
         // Each random digit stays up 10% longer than the last (0.1, 0.11, 0.121 s ...). The loop
@@ -67,7 +67,7 @@ public class MonkeyResultController : MonoBehaviour {
         FreeMonkeySprite.gameObject.SetActive(true);
         FreeMonkeyText.gameObject.SetActive(false);
         FreeMonkeySprite.fillAmount = 0;
-        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 1, "easytype", "linear","onupdate","UpdateFillAmount"));
+        iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", 1, "easetype", "linear","onupdate","UpdateFillAmount"));
         yield return new WaitForSeconds(1);
         FreeMonkeyText.gameObject.SetActive(true);
         float delay = 0.1f;

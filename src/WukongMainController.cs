@@ -150,6 +150,7 @@ public class WukongMainController : MonoBehaviour {
 			currentBet += int.Parse(betPerSlot[i]);
 		}
 		if(currentBet <= MainController.Instance().balance) {
+			CancelBet();
 			for(int i = 0; i < length; i++) {
 				if(float.Parse(betPerSlot[i]) > 0) {
 					BetButtons[i].SendMessage("Rebet", float.Parse(betPerSlot[i]));
@@ -451,7 +452,7 @@ public class WukongMainController : MonoBehaviour {
 			// Order matters: a kick returns to Login and a dead game returns to GameContent, both
 			// before the player fields are read. An error message alone does not stop the exit.
 			if (Result_auth.ContainsKey ("kick") && int.Parse (Result_auth ["kick"]) == 1) {
-				if(Result_auth["kickMsg"] == null || Result_auth["kickMsg"] == string.Empty) {
+				if(!Result_auth.ContainsKey("kickMsg") || Result_auth["kickMsg"] == null || Result_auth["kickMsg"] == string.Empty) {
 					print ("Kick reason not specify!");
 					ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
 				}
@@ -533,21 +534,21 @@ public class WukongMainController : MonoBehaviour {
 				return;
 			}
 
-			if (Result_detail["die"] != null && int.Parse (Result_detail["die"]) == 1) {
+			if (Result_detail.ContainsKey("die") && Result_detail["die"] != null && int.Parse (Result_detail["die"]) == 1) {
 				print ("Game is dead!");
 				ErrorNoticeController.Instance.DisplayError("Game is offline");
 				Application.LoadLevelAsync("GameContent");
 				return;
 			}
 			
-			if (Result_detail["error"] != null) {
+			if (Result_detail.ContainsKey("error") && Result_detail["error"] != null) {
 				print (Result_detail["error"]);
 				
 				ErrorNoticeController.Instance.DisplayError(Result_detail["error"]);
 			}
 			
 			if (Result_detail.ContainsKey("kick") && int.Parse(Result_detail["kick"]) == 1) {
-				if(Result_detail["kickMsg"] == string.Empty || Result_detail["kickMsg"] == null) {
+				if(!Result_detail.ContainsKey("kickMsg") || Result_detail["kickMsg"] == string.Empty || Result_detail["kickMsg"] == null) {
 					print ("Kick reason not specify!");
 					ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
 				}

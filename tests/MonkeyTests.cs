@@ -43,6 +43,14 @@ public class MonkeyTests
 	}
 
 	[Fact]
+	public void StateReply_WithoutDieAndErrorKeysStillShowsTheHistory()
+	{
+		using var h = Open();
+		MonkeyMain.Instance().GetMonkeyResultResult("{\"slotArcadeResult\":{\"history\":\"1_4_20_0\",\"result\":\"\"}}");
+		Assert.Contains("Index: 1\nResult0: 4-1\nPayout0: 20", h.Show());
+	}
+
+	[Fact]
 	public void Bets_PressHoldOutOfCreditUndoAndClear()
 	{
 		using var h = Open();
@@ -172,6 +180,8 @@ public class MonkeyTests
 	public void HistoryString_NewestFirstLargerFirstThreePairsAndJackpot()
 	{
 		using var h = Open();
+		h.Run("call HistoryScreen UpdateHistory |1_4_20_0||6_3_5_0");
+		Assert.Contains("Title: \nIndex: 1\nResult0: 4-1\nPayout0: 20\nIndex: 2\nResult0: 6-3\nPayout0: 5", h.Show());
 		h.Run("call HistoryScreen UpdateHistory 1_4_20_0|2_5_8_150,2_3_10_150,5_3_30_150|6_3_5_0");
 		Assert.Contains("Title: \nIndex: 1\nResult0: 4-1\nPayout0: 20\nIndex: 2\nResult0: 5-2\nPayout0: 8\nResult1: 3-2\nPayout1: 10\nResult2: 5-3\nPayout2: 30\nJackpot: 150\nIndex: 3\nResult0: 6-3\nPayout0: 5", h.Show());
 	}

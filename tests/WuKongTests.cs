@@ -85,9 +85,10 @@ public class WuKongTests
 	public void RebetRepeatsTheLastStakesWhereTheBalanceCoversThem()
 	{
 		using var h = Bet();
-		h.Run("wait 23.5", "call WukongMainController Rebet");
+		h.Run("wait 23.5", "call Tie OnPointerDown 0,0", "call WukongMainController Rebet");
 		var show = h.Show();
 		Assert.Contains("WukongRedBet: 20", show);
+		Assert.DoesNotContain("TieBet", show);
 		Assert.Contains("TextTotalBet: 30", show);
 		Assert.Contains("TextBalance: 1860.00", show);
 		h.Run("call WukongMainController CancelBet");
