@@ -308,7 +308,9 @@ public class SlotMachineController : MonoBehaviour {
 			
 			yield return new WaitForSeconds(2);
 			
-			EffectController.SendMessage("HideFreeSpin");
+			if(EffectController != null){
+				EffectController.SendMessage("HideFreeSpin");
+			}
 		}
 		
 		// Clearing spinning before AfterEffect lets an auto-spin PlaceBet go through.

@@ -35,6 +35,8 @@ public class SlotMachineGuideController : MonoBehaviour {
 		currentPage += i;
 
 		ShowPage (currentPage);
+		ButtonPrevious.SetActive(true);
+		ButtonNext.SetActive(true);
 
 		if(currentPage == 0){
 			ButtonPrevious.SetActive (false);

@@ -48,7 +48,7 @@ public class SlotMachineIconController : MonoBehaviour {
 		StopCoroutine("Animate");
 
 		//hide background animation
-		BackgroundASP.enabled = false;
+		if(BackgroundASP!=null)BackgroundASP.enabled = false;
 
 		MainSprite.uvRect = new Rect (0, MainSprite.uvRect.y, MainSprite.uvRect.width, MainSprite.uvRect.height);  
 	}

@@ -156,7 +156,8 @@ public class SlotMachineMainController : MonoBehaviour {
 			LoadingController.Instance().ShowLoading();
 		}
 
-		LoadingController.Instance().ShowLoading();
+		if(LoadingController.Instance())
+			LoadingController.Instance().ShowLoading();
 
 		SlotMachineApiController.myCallback += new SlotMachineApiController.Callback (ExitResult);
         SlotMachineApiController.ExitGame(MainController.Instance().ssid, MainController.Instance().username,GameID);
@@ -177,6 +178,8 @@ public class SlotMachineMainController : MonoBehaviour {
 			// Spin runs before the button is recoloured, so a spin refused for low credit calls
 			// back here with false and the colour ends up grey.
 			Spin();
+			if (!autoSpin)
+				return;
 			if(ButtonAutoSpin.GetComponent<Image>())
 				ButtonAutoSpin.GetComponent<Image>().color = new Color(1,1,1);
 			if (EffectController != null)
@@ -591,6 +594,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		if (r.IndexOf ("connectionfail") > -1) 
 		{
 			spinning = false;
+			ButtonCenter.GetComponent<Button>().interactable = true;
 			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
 			return;
 		}
@@ -651,8 +655,8 @@ public class SlotMachineMainController : MonoBehaviour {
 			#endregion
 
 			#region get result
-			// Without a displayresult the reply is a state restore, not a spin; reels are not
-			// rolled and only free-spin state is rebuilt.
+			// Without a displayresult the reply is a state restore or a refused spin, not a spin;
+			// reels are not rolled and only free-spin state is rebuilt.
 			if (arcadeResult["displayresult"] != null){
 				this.result = arcadeResult["displayresult"];
 			}else{
@@ -754,6 +758,8 @@ public class SlotMachineMainController : MonoBehaviour {
 		if(retrieveHistory)
 		{
 			print ("history retrieved!");
+			spinning = false;
+			ButtonCenter.GetComponent<Button>().interactable = true;
 		}
 		else if(isNotError)
 		{
@@ -774,6 +780,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		else
 		{
 			spinning = false;
+			ButtonCenter.GetComponent<Button>().interactable = true;
 		}	
 		
 	}
@@ -861,7 +868,7 @@ public class SlotMachineMainController : MonoBehaviour {
 	{
 		// Centres the reels on the holder; with 5 reels the offset is 2, so reel positions run
 		// from -2 to +2 widths.
-		float offSetX = (TotalReel % 2) != 0 ? (TotalReel-1)*0.5f : (TotalReel)*0.5f;
+		float offSetX = (TotalReel % 2) != 0 ? (TotalReel-1)*0.5f : (TotalReel-1)*0.5f;
 		float width = ReelHolder.GetComponent<RectTransform>().rect.width / TotalReel;
 		for (int i = 0; i < TotalReel; i++)
 		{

@@ -367,7 +367,8 @@ public class SlotMachineStoneAgeController : MonoBehaviour
                 EffectController.SendMessage("WinFreeSpin");
             }
 			yield return new WaitForSeconds(2);
-			EffectController.SendMessage("HideFreeSpin");
+			if(EffectController != null)
+				EffectController.SendMessage("HideFreeSpin");
 		}
 
         // The spin lock is released only after all win effects finish, so PlaceBet cannot start a
@@ -469,7 +470,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
         }
 
         // ExitResult removes itself after the reply arrives. It goes back to GameContent on every
-        // path except a kick, where Login is also requested.
+        // path except a kick, which goes to Login instead.
         SlotMachineApiController.myCallback += ExitResult;
         SlotMachineApiController.ExitGame(MainController.Instance().ssid, MainController.Instance().username, GameID);
     }
@@ -838,6 +839,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
                     ErrorNoticeController.Instance.DisplayError(auth["kickMsg"]);
                 }
                 Application.LoadLevelAsync("Login");
+                return;
             }
             if (auth.ContainsKey("die") && auth["die"] != null && auth["die"] != string.Empty && int.Parse(auth["die"]) == 1)
             {

@@ -143,6 +143,29 @@ public class SlotMainTests
 	}
 
 	[Fact]
+	public void FailedOrRefusedSpinLeavesTheCenterButtonForASmallerStake()
+	{
+		using var h = Open("SlotMachine3KD");
+		var center = GameObject.Find("ButtonCenter").GetComponent<Button>();
+		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1");
+		h.Run(Main + "ButtonCenterPressed", "wait 1");
+		Assert.Contains("ErrorText: Unable to connect to the server.", h.Show());
+		Assert.True(center.interactable);
+		Environment.SetEnvironmentVariable("GAME_SERVER", h.Server.Address);
+		// 900 of the 1000 played in another round of the account: the server refuses the stake of 150.
+		var form = new WWWForm();
+		form.AddField("ssid", MainController.Instance().ssid);
+		form.AddField("gameid", "5");
+		form.AddField("betlines", 1);
+		form.AddField("betamt", "900");
+		new WWW(h.Server.Address + "/remote/SlotArcade.php", form);
+		h.Run(Main + "ButtonCenterPressed", "wait 1");
+		Assert.Contains("ErrorText: Insufficient balance.", h.Show());
+		Assert.True(center.interactable);
+		Assert.Equal(1, Rounds(h.Run(Main + "AddLine -10", Main + "ButtonCenterPressed", "wait 1")));
+	}
+
+	[Fact]
 	public void PayTablePagesAndLineGuide()
 	{
 		using var h = Open("SlotMachine3KD");
@@ -153,6 +176,13 @@ public class SlotMainTests
 		Assert.True(Active("PageLines") && !Active("ButtonNext") && Active("ButtonPrevious"));
 		h.Run("call PayTable NextPage -1");
 		Assert.True(Active("PageSymbols") && !Active("PageLines"));
+		// With a third page, the middle one offers both ways, going forward and back.
+		var guide = GameObject.Find("PayTable").GetComponent<SlotMachineGuideController>();
+		guide.Page = guide.Page.Append(new GameObject("PageMore")).ToArray();
+		h.Run("call PayTable NextPage 1");
+		Assert.True(Active("PageLines") && Active("ButtonNext") && Active("ButtonPrevious"));
+		h.Run("call PayTable NextPage 1", "call PayTable NextPage -1");
+		Assert.True(Active("PageLines") && Active("ButtonNext") && Active("ButtonPrevious"));
 	}
 
 	[Fact]

@@ -222,4 +222,15 @@ public class SlotTests
 		h.Run(exit, "wait 1");
 		Assert.Equal("GameContent", Engine.CurrentScene);
 	}
+
+	[Fact]
+	public void StoneAgeExitWithAnExpiredSessionGoesToLoginOnly()
+	{
+		using var h = Open(SA);
+		// A session the server no longer knows: the exit reply kicks the player.
+		MainController.Instance().ssid = "expired";
+		h.Run("key Escape", "wait 1");
+		Assert.Equal("Login", Engine.CurrentScene);
+		Assert.Contains("ErrorText: Your session has expired. Please log in again.", h.Show());
+	}
 }
