@@ -340,6 +340,7 @@ public class BaccaratMain : MonoBehaviour {
 		foreach (GameObject go in g)
 		{
 			go.GetComponent<DragonTigerBetButton>().Reset();
+			go.GetComponent<Button>().interactable = true;
 		}
 		RebetButton.SetActive (true);		
 	}
@@ -871,7 +872,7 @@ public class BaccaratMain : MonoBehaviour {
 			{
 				// The stored balance is updated, but the shown credit changes only through
 				// ComputeBalance at the end of the round.
-				MainController.Instance().balance = double.Parse(slots["playernewbalance"]);
+				MainController.Instance().balance = double.Parse(slots["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			print ("history  "+NoResult);		
@@ -885,14 +886,20 @@ public class BaccaratMain : MonoBehaviour {
 				}
 				else
 				{
-					totalWin = float.Parse(slots["winamt"]);
+					totalWin = float.Parse(slots["winamt"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				GenerateResult(winner);
 			}
 			else
 			{							
-				// No cards are dealt in this case, so the history is shown at once.
+				// No cards are dealt in this case, so the history is shown at once. After an error
+				// reply to Deal, such as "Insufficient balance.", the stake goes back and the table is
+				// free again (no bets are down after the history request from Start).
 				historyController.AssignResultHistory(history);
+				playerCredit += totalBet;
+				EventSystem.SetActive (true);
+				CancelButton.SetActive (totalBet > 0);
+				DealButton.SetActive (totalBet > 0);
 			}
 		}
 		

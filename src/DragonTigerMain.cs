@@ -653,16 +653,24 @@ public class DragonTigerMain : MonoBehaviour {
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
             }
             if (dictionary_r1.ContainsKey("winamt")) {
-                this.totalWin = float.Parse(dictionary_r1["winamt"]);
+                this.totalWin = float.Parse(dictionary_r1["winamt"], System.Globalization.CultureInfo.InvariantCulture);
             } else {
                 print("Let me win some money!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
             }
             if (dictionary_r1.ContainsKey("playernewbalance")) {
-                MainController.Instance().balance = double.Parse(dictionary_r1["playernewbalance"]);
+                MainController.Instance().balance = double.Parse(dictionary_r1["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
             } else {
                 print("I do have some money!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
+            }
+
+            // An empty result, as in an error reply such as "Insufficient balance.", plays no round:
+            // the stake goes back and the table is free again.
+            if (result == string.Empty) {
+                playerCredit += totalBet;
+                EventSystem.SetActive(true);
+                return;
             }
 
             ResultGenerator(int.Parse(result));

@@ -71,6 +71,7 @@ public class GameSelectionScript : MonoBehaviour
 	{
 		string link = string.Empty; 
 		string sceneName = string.Empty ;
+		int id = gameId ;
 		switch(gameId) 
 		{
 		case 1:
@@ -100,7 +101,7 @@ public class GameSelectionScript : MonoBehaviour
 		case 7:
 			link = "MonkeyXiaoPingGuo" ;
 			sceneName = "MonkeyXiaoPingGuo" ;
-			gameId = 1 ;
+			id = 1 ;
 			break ;
 		case 8:
 			link = "SunWuKong" ;
@@ -111,7 +112,7 @@ public class GameSelectionScript : MonoBehaviour
 			sceneName = "SlotMachineStoneAge" ;
 			break ;
 		}
-		StartCoroutine(LoginGame(link, sceneName, gameId)) ;
+		StartCoroutine(LoginGame(link, sceneName, id)) ;
 	}
 
 	IEnumerator LoginGame(string link, string sceneName, int id) 

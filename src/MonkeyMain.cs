@@ -742,7 +742,7 @@ public class MonkeyMain : MonoBehaviour {
 					print("What, jackpot don't exist!?");
 					jackpot = 0;
 				}else{
-					jackpot = float.Parse(keyValuePairs["jackpot"]);
+					jackpot = float.Parse(keyValuePairs["jackpot"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				// A real round requires both winamt and playernewbalance. Without either, the
 				// round stops before any race starts.
@@ -752,7 +752,7 @@ public class MonkeyMain : MonoBehaviour {
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 					return;
 				}else{
-					winAmount = float.Parse(keyValuePairs["winamt"]);
+					winAmount = float.Parse(keyValuePairs["winamt"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				if(!keyValuePairs.ContainsKey("playernewbalance")){
 					print("How are you going to play if you don have credit?");
@@ -761,7 +761,7 @@ public class MonkeyMain : MonoBehaviour {
 				}else{
 					// The server's new balance overwrites the local one and is what
 					// SkipToBetScreen later shows.
-					MainController.Instance().balance = double.Parse(keyValuePairs["playernewbalance"]);
+					MainController.Instance().balance = double.Parse(keyValuePairs["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 			print(freeRound);

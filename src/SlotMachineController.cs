@@ -570,7 +570,7 @@ public class SlotMachineController : MonoBehaviour {
 			}
 
 			if(res["playernewbalance"] != null){
-				MainController.Instance().balance = double.Parse(res["playernewbalance"]);
+				MainController.Instance().balance = double.Parse(res["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
 			}else{
 				print("playernewbalance not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");
@@ -622,7 +622,7 @@ public class SlotMachineController : MonoBehaviour {
 
 			}else{
 				if(res["winamt"] != null){
-					winAmount = float.Parse(res["winamt"]);
+					winAmount = float.Parse(res["winamt"], System.Globalization.CultureInfo.InvariantCulture);
 				}else{
 					print("winamt not found!");
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin.");

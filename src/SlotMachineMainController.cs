@@ -710,7 +710,7 @@ public class SlotMachineMainController : MonoBehaviour {
 			{
 				#region winamt
 				if (arcadeResult["winamt"] != null){
-					winAmount = float.Parse(arcadeResult["winamt"]);
+					winAmount = float.Parse(arcadeResult["winamt"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else{
 					print ("winamt not found!");
@@ -732,7 +732,7 @@ public class SlotMachineMainController : MonoBehaviour {
 
 			#region playnewbalance
 			if (arcadeResult["playernewbalance"] != null){
-				MainController.Instance().balance = float.Parse(arcadeResult["playernewbalance"]);
+				MainController.Instance().balance = float.Parse(arcadeResult["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else{
 				print ("playernewbalance not found!");
@@ -868,7 +868,7 @@ public class SlotMachineMainController : MonoBehaviour {
 	{
 		// Centres the reels on the holder; with 5 reels the offset is 2, so reel positions run
 		// from -2 to +2 widths.
-		float offSetX = (TotalReel % 2) != 0 ? (TotalReel-1)*0.5f : (TotalReel-1)*0.5f;
+		float offSetX = (TotalReel-1)*0.5f;
 		float width = ReelHolder.GetComponent<RectTransform>().rect.width / TotalReel;
 		for (int i = 0; i < TotalReel; i++)
 		{

@@ -92,7 +92,7 @@ public class SlotMachinePayLineController : MonoBehaviour {
 			string[] position = lineManager.SlotLine[i-1].PositionLine.Split(new char[]{','});
 			int pos1Length = position.Length+2;
 			// Centres the path horizontally; with 5 positions the offset is -2 icon widths.
-			int offSetX = -(int)( ((position.Length % 2) == 1 ? (position.Length-1)*0.5f :(position.Length-1)*0.5f) * Size.x);
+			int offSetX = -(int)( (position.Length-1)*0.5f * Size.x);
 
 			GameObject g = Instantiate(Holder) as GameObject;
 			g.transform.SetParent(Parent == null? this.transform :Parent.transform);

@@ -673,7 +673,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
 
             if (slotArcadeResult["playernewbalance"] != null)
             {
-                MainController.Instance().balance = float.Parse(slotArcadeResult["playernewbalance"]);
+                MainController.Instance().balance = float.Parse(slotArcadeResult["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -747,7 +747,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
             {
                 if (slotArcadeResult["winamt"] != null)
                 {
-                    winAmount = float.Parse(slotArcadeResult["winamt"]);
+                    winAmount = float.Parse(slotArcadeResult["winamt"], System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {

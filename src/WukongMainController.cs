@@ -589,13 +589,13 @@ public class WukongMainController : MonoBehaviour {
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 					return;
 				} 
-				totalWin = float.Parse(Result_detail["winamt"]);
+				totalWin = float.Parse(Result_detail["winamt"], System.Globalization.CultureInfo.InvariantCulture);
 				if (Result_detail.ContainsKey ("playernewbalance") == false) {
 					print ("How are you going to play if you don have credit?");
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 					return;
 				}
-				MainController.Instance().balance = float.Parse(Result_detail["playernewbalance"]);
+				MainController.Instance().balance = float.Parse(Result_detail["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			if (noResult) {

@@ -81,6 +81,14 @@ public class BaccaratTests
 		h.Run(M + "Deal", "wait 1");
 		Assert.Contains("ErrorText: Unable to connect to the server.", h.Show());
 		Assert.All(new[] { "EventSystem", "CancelButton", "DealButton" }, o => Assert.NotNull(GameObject.Find(o)));
+		// Dealt again, the server refuses the stake; after Cancel the areas take bets again.
+		h.Run(M + "Deal");
+		BaccaratMain.Instance().ReturnedResult(Refused);
+		h.Run("wait 1");
+		Assert.All(new[] { "EventSystem", "CancelButton", "DealButton" }, o => Assert.NotNull(GameObject.Find(o)));
+		h.Run(M + "CancelBet");
+		Assert.Contains("TextCredit: 1000.00", h.Show());
+		Assert.All(GameObject.FindGameObjectsWithTag("BetButton"), b => Assert.True(b.GetComponent<UnityEngine.UI.Button>().interactable));
 	}
 
 	[Fact]

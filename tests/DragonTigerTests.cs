@@ -7,6 +7,9 @@ public class DragonTigerTests
 {
 	const string M = "call DragonTigerMain ";
 
+	/// <summary>The server's reply to a stake it refuses: an error and no round.</summary>
+	internal const string Refused = "{\"slotArcadeResult\":{\"die\":\"0\",\"kick\":\"0\",\"kickMsg\":\"\",\"error\":\"Insufficient balance.\",\"history\":\"\",\"playernewbalance\":\"5.00\",\"result\":\"\",\"winamt\":\"0.00\"}}";
+
 	/// <summary>Steps a quarter second at a time (doing each first) until done, at most 20 s.</summary>
 	internal static void Until(Harness h, Func<bool> done, Action each = null)
 	{
@@ -103,6 +106,13 @@ public class DragonTigerTests
 		Assert.Contains("ErrorText: Unable to connect to the server.", h.Show());
 		// Dealt again, the reply has no result block.
 		h.Run(M + "Deal", M + "ReturnedResult {}", "wait 1");
+		Assert.NotNull(GameObject.Find("EventSystem"));
+		h.Run(M + "CancelBet", "wait 1.1");
+		Assert.Contains("TextCredit: 1000.00", h.Show());
+		// Dealt again, the server refuses the stake.
+		h.Run(M + "PlaceBet 0", M + "Deal");
+		UnityEngine.Object.FindObjectOfType<DragonTigerMain>().ReturnedResult(Refused);
+		h.Run("wait 1");
 		Assert.NotNull(GameObject.Find("EventSystem"));
 		h.Run(M + "CancelBet", "wait 1.1");
 		Assert.Contains("TextCredit: 1000.00", h.Show());

@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -41,6 +42,9 @@ public class LobbyTests
 			Assert.Contains("TextBalance: 1000,00", h.Show());
 			h.Run("call GameSelectionScript LoadGame", "wait 1");
 			Assert.Contains("CreditText: 1000,00", h.Show());
+			h.Run("load DragonTiger", "wait 1");
+			string log = h.Run("call DragonTigerMain PlaceBet 0", "call DragonTigerMain Deal", "wait 8");
+			Assert.Equal(Regex.Match(log, "\"playernewbalance\": \"([\\d.]+)\"").Groups[1].Value, MainController.Instance().balance.ToString("f2", CultureInfo.InvariantCulture));
 		}
 		finally { CultureInfo.CurrentCulture = culture; }
 	}
@@ -140,9 +144,11 @@ public class LobbyTests
 	{
 		using var h = new Harness("1.0", null, "--offline", "1");
 		h.Login();
-		h.Run("call GameSelectionScript LoadGame", "wait 1");
+		// The second monkey race plays as game 1 on the server; refused, it stays the chosen game.
+		h.Run("call GameSelectionScript SelectGame 7", "call GameSelectionScript LoadGame", "wait 1");
 		Assert.Contains("ErrorText: The game is offline.", h.Show());
 		Assert.DoesNotContain("TextLoading", h.Show());
+		Assert.Equal(7, UnityEngine.Object.FindObjectOfType<GameSelectionScript>().gameId);
 		h.Run("call GameSelectionScript LogOut", "wait 0.1");
 		Assert.Equal("Login", Engine.CurrentScene);
 		h.Login();
