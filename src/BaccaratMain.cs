@@ -773,12 +773,15 @@ public class BaccaratMain : MonoBehaviour {
 		}
 		if (s.IndexOf("connectionfail") > -1)
 		{	
-			// Deal's stake goes back to the credit; the chips stay, so Deal can send them again (none
-			// are down when the history request from Start fails).
-			playerCredit += totalBet;
+			// After Deal (input is off), its stake goes back to the credit and the chips stay, so Deal
+			// can send them again; the history request from Start took no stake.
+			if (!EventSystem.activeSelf)
+			{
+				playerCredit += totalBet;
+				CancelButton.SetActive (true);
+				DealButton.SetActive (true);
+			}
 			EventSystem.SetActive(true);			
-			CancelButton.SetActive (totalBet > 0);
-			DealButton.SetActive (totalBet > 0);
 			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
 			return;
 		}
@@ -893,13 +896,16 @@ public class BaccaratMain : MonoBehaviour {
 			else
 			{							
 				// No cards are dealt in this case, so the history is shown at once. After an error
-				// reply to Deal, such as "Insufficient balance.", the stake goes back and the table is
-				// free again (no bets are down after the history request from Start).
+				// reply to Deal (input is off), such as "Insufficient balance.", the stake goes back and
+				// the table is free again; the history request from Start took no stake.
 				historyController.AssignResultHistory(history);
-				playerCredit += totalBet;
-				EventSystem.SetActive (true);
-				CancelButton.SetActive (totalBet > 0);
-				DealButton.SetActive (totalBet > 0);
+				if (!EventSystem.activeSelf)
+				{
+					playerCredit += totalBet;
+					EventSystem.SetActive (true);
+					CancelButton.SetActive (true);
+					DealButton.SetActive (true);
+				}
 			}
 		}
 		
