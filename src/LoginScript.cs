@@ -143,25 +143,31 @@ public class LoginScript : MonoBehaviour
 		yield return www ;
 		LoadingController.Instance().HideLoading() ;
 		EventSystem.SetActive(true) ;
-		if(!string.IsNullOrEmpty(www.error)) 
+		try 
 		{
-			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ") ;
-		}
-		else 
-		{
-			print ("Connect to the server!") ;
-			string result = MainController.AssignPlayerData(www.text) ;
-			if(result == string.Empty)
-				StartCoroutine(DirectToGameContent()) ;
-			else if(result == "update" && MainController.Instance().DownloadLink != string.Empty) 
+			if(!string.IsNullOrEmpty(www.error)) 
 			{
-				UpdateButton.SetActive(true) ;
-				ErrorNoticeController.Instance.DisplayError("Invalid version. Please update application.") ;
+				ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ") ;
 			}
-			else
-				ErrorNoticeController.Instance.DisplayError(result) ;
+			else 
+			{
+				print ("Connect to the server!") ;
+				string result = MainController.AssignPlayerData(www.text) ;
+				if(result == string.Empty)
+					StartCoroutine(DirectToGameContent()) ;
+				else if(result == "update" && MainController.Instance().DownloadLink != string.Empty) 
+				{
+					UpdateButton.SetActive(true) ;
+					ErrorNoticeController.Instance.DisplayError("Invalid version. Please update application.") ;
+				}
+				else
+					ErrorNoticeController.Instance.DisplayError(result) ;
+			}
 		}
-		www.Dispose() ;
+		finally 
+		{
+			www.Dispose() ;
+		}
 	}
 
 	IEnumerator DirectToGameContent() 

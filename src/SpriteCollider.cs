@@ -7,7 +7,8 @@ public class SpriteCollider : MonoBehaviour
 
 	void OnTriggerEnter(Collider other) 
 	{
-		StartCoroutine(ReduceAlpha(other.gameObject, other.transform.GetComponentInChildren<SpriteRenderer>().color)) ;
+		if(other.transform.GetComponentInChildren<SpriteRenderer>() != null)
+			StartCoroutine(ReduceAlpha(other.gameObject, other.transform.GetComponentInChildren<SpriteRenderer>().color)) ;
 		Debug.Log("hihi") ;
 	}
 
@@ -31,7 +32,8 @@ public class SpriteCollider : MonoBehaviour
 	void OnTriggerExit(Collider other) 
 	{
 		Debug.Log("bye") ;
-		StartCoroutine(IncreaseAlpha(other.gameObject, other.transform.GetComponentInChildren<SpriteRenderer>().color)) ;
+		if(other.transform.GetComponentInChildren<SpriteRenderer>() != null)
+			StartCoroutine(IncreaseAlpha(other.gameObject, other.transform.GetComponentInChildren<SpriteRenderer>().color)) ;
 	}
 
 	IEnumerator IncreaseAlpha(GameObject trigObj, Color col) 
