@@ -750,13 +750,13 @@ public class BaccaratMain : MonoBehaviour {
 		bCardPoint = new int[3];
 		for(int i=0 ; i<PlayerCards.Length ; i++)
 		{			
-			GameObject go = Instantiate(CardPrefab) as GameObject;
+			GameObject go = Instantiate(CardPrefab);
 			// New cards start far off screen; each set gets its own depth by index so they stack
 			// in order.
 			go.transform.position = new Vector3(9999,0,-i);
 			PlayerCards[i] = go.GetComponent<BaccaratCard>();						
 			go.name = "PlayerCard "+ (i+1);
-			GameObject go2 = Instantiate(CardPrefab) as GameObject;
+			GameObject go2 = Instantiate(CardPrefab);
 			go2.transform.position = new Vector3(9999,0,-i);
 			BankerCards[i] = go2.GetComponent<BaccaratCard>();						
 			go2.name = "BankerCard "+ (i+1);

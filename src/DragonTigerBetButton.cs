@@ -24,7 +24,7 @@ public class DragonTigerBetButton : MonoBehaviour
 
     public void PlaceChip(Vector2 v, int index)
     {
-        GameObject chip = Instantiate(ChipPrefab, new Vector3(v.x, v.y, 0), Quaternion.identity) as GameObject;
+        GameObject chip = Instantiate(ChipPrefab, new Vector3(v.x, v.y, 0), Quaternion.identity);
         chip.GetComponent<DragonTigerChip>().ChangeSprite(index);
         chip.transform.SetParent(this.transform);
 

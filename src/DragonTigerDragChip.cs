@@ -22,7 +22,7 @@ public class DragonTigerDragChip : MonoBehaviour, IBeginDragHandler, IDragHandle
             // Dragging a chip also selects its toggle as the current chip.
             GetComponent<UnityEngine.UI.Toggle>().isOn = true;
         }
-        chip = Instantiate(ChipPrefab) as GameObject;
+        chip = Instantiate(ChipPrefab);
         chip.GetComponent<DragonTigerChip>().ChangeSprite(ChipIndex);
         // Starts unassigned so a drop outside every area places no bet.
         chip.GetComponent<DragonTigerChip>().BetArea = -1;

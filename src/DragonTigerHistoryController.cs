@@ -105,7 +105,7 @@ public class DragonTigerHistoryController : MonoBehaviour
 			List<Image> iconInRow = new List<Image>();
             for (int j = 0; j < CountInRow; j++)
             {
-                GameObject Slot = Instantiate(SlotPrefab) as GameObject;
+                GameObject Slot = Instantiate(SlotPrefab);
                 Slot.transform.SetParent(HistorySheet.transform);
                 Slot.transform.localScale = new Vector3(1, 1, 1);
                 Slot.name = "icon" + i + " - " + j;

@@ -22,7 +22,7 @@ public class GameSelectionScript : MonoBehaviour
 		TextUsername.text = MainController.Instance().username ;
 		if(!GameObject.Find("BGM")) 
 		{
-			GameObject bgm = Instantiate(BGM) as GameObject ;
+			GameObject bgm = Instantiate(BGM) ;
 			bgm.name = "BGM" ;
 			bgm.GetComponent<AudioSource>().enabled = true ;
 			DontDestroyOnLoad(bgm) ;

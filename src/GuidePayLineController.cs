@@ -24,19 +24,19 @@ public class GuidePayLineController : MonoBehaviour {
         int total = LineManager.SlotLine.Count;
         print(total);
 
-        for(int ii = 0; ii < total; ii ++){
-            GameObject di = GameObject.Instantiate(PayLinePrefab);
-            di.GetComponent<GuidePayLineDisplay>().TextLine.text = "LINE " + (ii + 1);
+        for(int line = 0; line < total; line ++){
+            GameObject entry = GameObject.Instantiate(PayLinePrefab);
+            entry.GetComponent<GuidePayLineDisplay>().TextLine.text = "LINE " + (line + 1);
             // PositionLine lists one row index per column. Grid cells are named column×3 + row +
             // 1, so "0,1,2" colours cells 1, 5 and 9.
-            string[] position = LineManager.SlotLine[ii].PositionLine.Split(new char[]{','});
-            di.SetActive(true);
-            for(int i2 = 0; i2 < position.Length; i2++){
-                di.GetComponent<GuidePayLineDisplay>().Grid.transform.FindChild((i2*3 + int.Parse(position[i2]) + 1).ToString()).GetComponent<UnityEngine.UI.Image>().color = LineManager.SlotLine[ii].ColourLine;
+            string[] position = LineManager.SlotLine[line].PositionLine.Split(new char[]{','});
+            entry.SetActive(true);
+            for(int column = 0; column < position.Length; column++){
+                entry.GetComponent<GuidePayLineDisplay>().Grid.transform.FindChild((column*3 + int.Parse(position[column]) + 1).ToString()).GetComponent<UnityEngine.UI.Image>().color = LineManager.SlotLine[line].ColourLine;
             }
-            di.transform.SetParent(this.transform);
+            entry.transform.SetParent(this.transform);
             // Scale is reset after parenting because SetParent keeps the world scale.
-            di.transform.localScale = new Vector3(1,1,1);
+            entry.transform.localScale = new Vector3(1,1,1);
             
         }
 

@@ -66,7 +66,7 @@ public class LoginScript : MonoBehaviour
 			GameObject.Find("BGM").GetComponent<AudioSource>().enabled = true ;
 		else 
 		{
-			GameObject bgm = Instantiate(BGM) as GameObject ;
+			GameObject bgm = Instantiate(BGM) ;
 			bgm.name = "BGM" ;
 			bgm.GetComponent<AudioSource>().enabled = true ;
 			print ("Create BGM") ;

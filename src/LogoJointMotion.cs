@@ -14,7 +14,7 @@ public class LogoJointMotion : MonoBehaviour
 	{
 		for(int i = 0; i < maxChain; i++) 
 		{
-			chains.Add((GameObject)Instantiate(chainPrefab, new Vector3(0.0f, fixedPivot.transform.localPosition.y + (i * -0.3f), 0.0f), Quaternion.identity));
+			chains.Add(Instantiate(chainPrefab, new Vector3(0.0f, fixedPivot.transform.localPosition.y + (i * -0.3f), 0.0f), Quaternion.identity));
 			chains[i].transform.SetParent(fixedPivot.transform);
 		}
 	}

@@ -605,9 +605,9 @@ public class MonkeyMain : MonoBehaviour {
 
 	private void CreateMonkeys(){
 		for(int i=0;i<TotalMonkey;i++){
-			monkeyList.Add((GameObject)Instantiate(MonkeyPrefab));
+			monkeyList.Add(Instantiate(MonkeyPrefab));
 			monkeyList[i].name = "Monkey" + (i+1);
-			monkeyStick.Add((GameObject)Instantiate(StickPrefab));
+			monkeyStick.Add(Instantiate(StickPrefab));
 			monkeyStick[i].name = "Stick" + (i+1);
 			// Index is 1-based to match the monkey numbers in the server result.
 			monkeyList[i].GetComponent<MonkeySpeedController>().Index = i+1;

@@ -214,7 +214,7 @@ public class SlotMachineController : MonoBehaviour {
 		PayLineController.HideBetLine();
 		
 		int i;
-		int totalIcon = 0;
+		int row = 0;
 		// The result is a flat, row-major list of TotalReel*TotalRow symbols, so reel i, row r
 		// sits at i + TotalReel*r; with 5 reels, reel 2 uses indices 2, 7 and 12.
 		string[] resultArray = result.Split(',');
@@ -222,14 +222,14 @@ public class SlotMachineController : MonoBehaviour {
 		for( i = 0 ; i < TotalReel ; i++ ){
 			iconResult = new List<int>();
 			
-			totalIcon = 0;
-			while(totalIcon < TotalRow){				
-				int index = i + (TotalReel*totalIcon);
+			row = 0;
+			while(row < TotalRow){				
+				int index = i + (TotalReel*row);
 				// Inserting at the front reverses the row order, so the last row in the server
 				// list comes first for the reel.
 				iconResult.Insert(0, ConvertToNum( resultArray[index] ) );
 				
-				totalIcon++;
+				row++;
 			}
 
 			reels[i].GetComponent<SlotMachineReelControllerv2>().AssignResult(i, iconResult);
@@ -831,44 +831,44 @@ public class SlotMachineController : MonoBehaviour {
 	void CheckWinRow(int i){
 		// Line numbers are 1-based, while SlotLine is 0-based.
 		i--;
-		Dictionary<int, int> countList = new Dictionary<int, int>();
+		Dictionary<int, int> iconCounts = new Dictionary<int, int>();
 
 		string[] positionArray = LineManager.SlotLine [i].PositionLine.Split(',');
 		int iconType;
 		List<SlotMachineIconController> iconRef;
 		SlotMachineReelControllerv2 refController;
 
-		int iconWild = 0;
+		int wildCount = 0;
 		
 		for (int j = 0; j < positionArray.Length; j++)
 		{			
 			refController = reels[j].GetComponent<SlotMachineReelControllerv2>();
 			// PositionLine has one row index per reel, in reel order.
 			iconType = refController.result[int.Parse(positionArray[j])];
-			if(countList.ContainsKey(iconType)){
-				countList[iconType] = countList[iconType] + 1;
+			if(iconCounts.ContainsKey(iconType)){
+				iconCounts[iconType] = iconCounts[iconType] + 1;
 			}else{
-				countList[iconType] = 1;
+				iconCounts[iconType] = 1;
 			}
 
 			if(iconType == 11){
-				iconWild++;
+				wildCount++;
 			}
 
 			refController.StopAnimation();
 		}
 
-		foreach (KeyValuePair<int, int> pair in countList){
+		foreach (KeyValuePair<int, int> pair in iconCounts){
 			// Wilds count toward every symbol, e.g. two A plus one Wild meets the A minimum of 2.
-			if (MinIconToWin (pair.Key) <= (pair.Value + iconWild)) {
+			if (MinIconToWin (pair.Key) <= (pair.Value + wildCount)) {
 				for (int j = 0; j < positionArray.Length; j++)
 				{
 					refController = reels[j].GetComponent<SlotMachineReelControllerv2>();
-					if(refController.result[int.Parse(positionArray[j])] == int.Parse(pair.Key.ToString()) || refController.result[int.Parse(positionArray[j])] == 11){
+					if(refController.result[int.Parse(positionArray[j])] == pair.Key || refController.result[int.Parse(positionArray[j])] == 11){
 						iconRef = refController.ReelIconRef;
 						// The icon list is offset by one from the result rows, so row r is icon
 						// r+1.
-						iconRef[(int.Parse(positionArray[j])+1)].GetComponent<SlotMachineIconController>().PlayAnimation ();
+						iconRef[(int.Parse(positionArray[j])+1)].PlayAnimation ();
 					}
 				}
 			}

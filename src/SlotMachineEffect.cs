@@ -78,11 +78,11 @@ public class SlotMachineEffect : MonoBehaviour {
 		// Both texts must hold numbers, or parsing throws; the run time grows by 1 second for
 		// every 1000 won.
 		float from =  float.Parse(TextBalance.text);
-		float to = float.Parse(TextTotalWin.text);
+		float win = float.Parse(TextTotalWin.text);
 		iTween.ValueTo(gameObject,iTween.Hash(
 			"from", from,
-			"to", from+to,
-			"time", 1+(to*0.001f),
+			"to", from+win,
+			"time", 1+(win*0.001f),
 			"easetype", "linear",
 			"onupdate", "AnimatingBalance"
 		));

@@ -32,7 +32,7 @@ public class SlotMachineIconController : MonoBehaviour {
 
 	public void AssignImage(int i){
 		// The atlas is a 4x4 grid, e.g. icon 6 maps to column 2, row 1, which is uv (0.5, 0.25).
-		icon.uvRect = new Rect ((0.25f) * (i % 4), (0.25f)* ((int)i/4), 0.25f, 0.25f);      
+		icon.uvRect = new Rect ((0.25f) * (i % 4), (0.25f)* (i/4), 0.25f, 0.25f);      
 	}
 	public void PlayAnimation(){
 		// Clearing animating before the restart lets the new coroutine enter its loop.

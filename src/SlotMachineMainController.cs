@@ -222,13 +222,13 @@ public class SlotMachineMainController : MonoBehaviour {
 			return;
 		}
 
-		Dictionary<string, object> result = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+		Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
 
 		#region auth
-		if (result.ContainsKey("auth"))
+		if (json.ContainsKey("auth"))
 		{
-			print (result["auth"]);
-			Dictionary<string, string> auth = JsonConvert.DeserializeObject<Dictionary<string, string>>(result["auth"].ToString());
+			print (json["auth"]);
+			Dictionary<string, string> auth = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["auth"].ToString());
 
 
 			if (auth.ContainsKey("kick") && (int.Parse(auth["kick"]) == 1))
@@ -389,20 +389,20 @@ public class SlotMachineMainController : MonoBehaviour {
 		// Stops the coroutine that would otherwise call DisplayResult again after its own 2.25 s
 		// wait.
 		StopCoroutine ("DelayStopAfterSpin");
-		string[] array = result.Split (new char[] { ',' });
+		string[] symbols = result.Split (new char[] { ',' });
 
 		for (int i = 0; i < TotalReel; i++)
 		{
-			List<int> icon = new List<int>();
+			List<int> reelIcons = new List<int>();
 			for (int j = 0; j < TotalRow; j++)
 			{
 				// Server results arrive row-major, so reel i, row j sits at index i + TotalReel*j;
 				// with 5 reels, reel 2 row 1 is index 7. Insert(0) reverses row order, so the
 				// first row ends last in the reel list.
 				int id = i + TotalReel * j;
-				icon.Insert(0,Instance().ConvertToNum(array[id]));
+				reelIcons.Insert(0,Instance().ConvertToNum(symbols[id]));
 			}
-			ReelList[i].GetComponent<SlotMachineReelController>().SetReelResult(icon,i);
+			ReelList[i].GetComponent<SlotMachineReelController>().SetReelResult(reelIcons,i);
 		}
 	}
 
@@ -602,15 +602,15 @@ public class SlotMachineMainController : MonoBehaviour {
 		bool isNotError = true;
 		bool retrieveHistory = false;
 
-		Dictionary<string, object> result = JsonConvert.DeserializeObject<Dictionary<string, object>>(r);
+		Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(r);
 
 		#region Get slotResult
 
 		#region slotArcadeResult
-		if (result.ContainsKey("slotArcadeResult"))
+		if (json.ContainsKey("slotArcadeResult"))
 		{
-			print (result["slotArcadeResult"]);
-			Dictionary<string, string> arcadeResult = JsonConvert.DeserializeObject<Dictionary<string, string>>(result["slotArcadeResult"].ToString());
+			print (json["slotArcadeResult"]);
+			Dictionary<string, string> arcadeResult = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["slotArcadeResult"].ToString());
 
 			#region check die
 			if (arcadeResult["die"] != null){
@@ -658,7 +658,7 @@ public class SlotMachineMainController : MonoBehaviour {
 			// Without a displayresult the reply is a state restore or a refused spin, not a spin;
 			// reels are not rolled and only free-spin state is rebuilt.
 			if (arcadeResult["displayresult"] != null){
-				this.result = arcadeResult["displayresult"];
+				result = arcadeResult["displayresult"];
 			}else{
 				retrieveHistory = true;
 			}
@@ -872,7 +872,7 @@ public class SlotMachineMainController : MonoBehaviour {
 		float width = ReelHolder.GetComponent<RectTransform>().rect.width / TotalReel;
 		for (int i = 0; i < TotalReel; i++)
 		{
-			GameObject g = Instantiate(ReelPrefab) as GameObject;
+			GameObject g = Instantiate(ReelPrefab);
 			g.transform.SetParent(ReelHolder.transform);
 			g.transform.localScale = new Vector3(1,1,1);
 			g.GetComponent<RectTransform>().anchoredPosition = new Vector2((i-offSetX)*width,0);
@@ -883,7 +883,7 @@ public class SlotMachineMainController : MonoBehaviour {
 			// a spin.
 			if(i == TotalReel-1)
 			{
-				ReelList[i].GetComponent<SlotMachineReelController>().isLastReel();
+				ReelList[i].GetComponent<SlotMachineReelController>().MarkLastReel();
 			}
 		}
 	}	

@@ -40,19 +40,19 @@ public class SlotMachinePayLineController : MonoBehaviour {
 		visibleWinLine = i;
 	}
 
-	public void ShowAllWinLine(string[] r)
+	public void ShowAllWinLine(string[] lines)
 	{
-		for (int i = 0,k = r.Length; i < k; i++) {
-			ShowLine(int.Parse(r[i]));
-			ShowNumber(true, int.Parse(r[i]));
+		for (int i = 0; i < lines.Length; i++) {
+			ShowLine(int.Parse(lines[i]));
+			ShowNumber(true, int.Parse(lines[i]));
 		}
 	}
 
-	public void ShowBetLine(int i)
+	public void ShowBetLine(int lineCount)
 	{
 		for (int j = 0; j < HolderLine.Length; j++)
 		{
-			if(j<=i-1)
+			if(j<=lineCount-1)
 			{
 				ShowLine(j+1);
 				ShowNumber(true,j+1);
@@ -90,54 +90,53 @@ public class SlotMachinePayLineController : MonoBehaviour {
 		if(HolderLine[i-1] == null)
 		{
 			string[] position = lineManager.SlotLine[i-1].PositionLine.Split(new char[]{','});
-			int pos1Length = position.Length+2;
 			// Centres the path horizontally; with 5 positions the offset is -2 icon widths.
 			int offSetX = -(int)( (position.Length-1)*0.5f * Size.x);
 
-			GameObject g = Instantiate(Holder) as GameObject;
+			GameObject g = Instantiate(Holder);
 			g.transform.SetParent(Parent == null? this.transform :Parent.transform);
 			g.transform.localScale = new Vector3(1,1,1);
 			g.transform.localPosition = Vector3.zero;
 			g.name = "Line " + i;
 			HolderLine[i-1] = g;
 
-			// Builds one segment more than there are gaps, j from -1 to length-1: an entry stub,
+			// Builds two segments more than there are gaps, j from -1 to length-1: an entry stub,
 			// the links between icons and an exit stub.
-			for (int j = -1; j < pos1Length-2; j++) {
-				GameObject k = SpawnLineRenderer();
-				k.transform.SetParent(g.transform);
+			for (int j = -1; j < position.Length; j++) {
+				GameObject segment = SpawnLineRenderer();
+				segment.transform.SetParent(g.transform);
 				// Each line gets its own depth of -i, so lines that overlap do not flicker against
 				// each other.
-				k.transform.localPosition = Vector3.zero + new Vector3 (0, 0, -i);
-				k.transform.localScale = new Vector3(1,1,1);
-				k.GetComponent<LineRenderer> ().SetColors (lineManager.SlotLine[i-1].ColourLine, lineManager.SlotLine[i-1].ColourLine);
+				segment.transform.localPosition = new Vector3 (0, 0, -i);
+				segment.transform.localScale = new Vector3(1,1,1);
+				segment.GetComponent<LineRenderer> ().SetColors (lineManager.SlotLine[i-1].ColourLine, lineManager.SlotLine[i-1].ColourLine);
 				if (j == -1) {
 					// Lines in the first half start from their number label on the left; the
 					// others start at the first icon.
 					if(i <= (lineManager.SlotLine.Count*0.5f))
 					{
-						k.GetComponent<LineRenderer> ().SetPosition (0, new Vector3 ( -SideOffSetX + offSetX - Size.x*0.5f, lineManager.SlotLine[i-1].GameObjectNumber.transform.localPosition.y, 0));
+						segment.GetComponent<LineRenderer> ().SetPosition (0, new Vector3 ( -SideOffSetX + offSetX - Size.x*0.5f, lineManager.SlotLine[i-1].GameObjectNumber.transform.localPosition.y, 0));
 					}
 					else
 					{
-						k.GetComponent<LineRenderer> ().SetPosition (0, new Vector3 ( offSetX - Size.x*0.5f, Size.y * (int.Parse(position[j+1])-1), 0));
+						segment.GetComponent<LineRenderer> ().SetPosition (0, new Vector3 ( offSetX - Size.x*0.5f, Size.y * (int.Parse(position[j+1])-1), 0));
 					}
-					k.GetComponent<LineRenderer> ().SetPosition (1, new Vector3 (offSetX + ((j+1) * Size.x), Size.y * (int.Parse(position[j+1])-1), 0));
-				} else if (j == (pos1Length-3)) {
-					k.GetComponent<LineRenderer> ().SetPosition (0, new Vector3 (offSetX + (j * Size.x), Size.y * (int.Parse(position[j])-1), 0));
+					segment.GetComponent<LineRenderer> ().SetPosition (1, new Vector3 (offSetX + ((j+1) * Size.x), Size.y * (int.Parse(position[j+1])-1), 0));
+				} else if (j == (position.Length-1)) {
+					segment.GetComponent<LineRenderer> ().SetPosition (0, new Vector3 (offSetX + (j * Size.x), Size.y * (int.Parse(position[j])-1), 0));
 					// Lines in the second half end at their number label on the right side
 					// instead.
 					if(i > (lineManager.SlotLine.Count*0.5f))
 					{
-						k.GetComponent<LineRenderer> ().SetPosition (1, new Vector3 (SideOffSetX + offSetX + ((j+0.5f) * Size.x), lineManager.SlotLine[i-1].GameObjectNumber.transform.localPosition.y, 0));
+						segment.GetComponent<LineRenderer> ().SetPosition (1, new Vector3 (SideOffSetX + offSetX + ((j+0.5f) * Size.x), lineManager.SlotLine[i-1].GameObjectNumber.transform.localPosition.y, 0));
 					}
 					else
 					{
-						k.GetComponent<LineRenderer> ().SetPosition (1, new Vector3 (offSetX + ((j+0.5f) * Size.x), Size.y * (int.Parse(position[j])-1), 0));
+						segment.GetComponent<LineRenderer> ().SetPosition (1, new Vector3 (offSetX + ((j+0.5f) * Size.x), Size.y * (int.Parse(position[j])-1), 0));
 					}
 				} else {
-					k.GetComponent<LineRenderer> ().SetPosition (0, new Vector3 (offSetX + (j * Size.x), Size.y * (int.Parse(position[j])-1), 0));
-					k.GetComponent<LineRenderer> ().SetPosition (1, new Vector3 (offSetX + ((j+1) * Size.x), Size.y * (int.Parse(position[j+1])-1), 0));
+					segment.GetComponent<LineRenderer> ().SetPosition (0, new Vector3 (offSetX + (j * Size.x), Size.y * (int.Parse(position[j])-1), 0));
+					segment.GetComponent<LineRenderer> ().SetPosition (1, new Vector3 (offSetX + ((j+1) * Size.x), Size.y * (int.Parse(position[j+1])-1), 0));
 				}
 			}
 		}
@@ -160,7 +159,7 @@ public class SlotMachinePayLineController : MonoBehaviour {
 	
 	GameObject SpawnLineRenderer()
 	{
-		GameObject g = Instantiate(PayLine) as GameObject;
+		GameObject g = Instantiate(PayLine);
 
 		if (Parent != null) {
 			g.transform.SetParent(Parent.transform);

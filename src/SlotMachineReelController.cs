@@ -23,7 +23,7 @@ public class SlotMachineReelController : MonoBehaviour {
 		// One icon more than the rows, so that the rolling strip shows no gap.
 		for (int j = 0; j <= main.TotalRow; j++)
 		{
-			GameObject g = Instantiate(main.ReelIconPrefab) as GameObject;
+			GameObject g = Instantiate(main.ReelIconPrefab);
 			g.transform.SetParent(transform);
 			g.transform.localScale = new Vector3(1,1,1);
 			g.name = "Icon " + (1+j);
@@ -34,7 +34,7 @@ public class SlotMachineReelController : MonoBehaviour {
 		ArrangeIcon(0);
 	}
 
-	public void isLastReel()
+	public void MarkLastReel()
 	{
 		lastReel = true;
 	}

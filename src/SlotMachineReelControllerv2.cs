@@ -50,8 +50,8 @@ public class SlotMachineReelControllerv2 : MonoBehaviour {
 	/// Row r of the result is drawn on icon r+1, icon 0 being the one below the visible rows;
 	/// setting the speed starts the reel.
 	/// </summary>
-	public void AssignResult(int i, List<int> o){
-		result = o;
+	public void AssignResult(int i, List<int> icons){
+		result = icons;
 
 		for (int j = 0; j < result.Count; j++)
 		{
@@ -101,7 +101,7 @@ public class SlotMachineReelControllerv2 : MonoBehaviour {
 		}
 	}
 
-	private void ArrangeIcon(bool t){
+	private void ArrangeIcon(bool punch){
 		transform.position = new Vector3(transform.position.x, transform.position.y, 0);
 		// Sorted by height, the list matches the screen order again, which CheckWinRow relies on.
 		ReelIconRef = ReelIconRef.OrderBy(icon => icon.GetComponent<RectTransform>().anchoredPosition.y).ToList();
@@ -112,7 +112,7 @@ public class SlotMachineReelControllerv2 : MonoBehaviour {
 			ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (-2 + i) * height);
 		}
 
-		if (t)
+		if (punch)
 		{
 			iTween.PunchPosition(IconHolder, iTween.Hash("y", -0.5f, "time", 0.3f, "easetype", "linear"));
 		}

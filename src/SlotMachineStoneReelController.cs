@@ -65,10 +65,10 @@ public class SlotMachineStoneReelController : MonoBehaviour
         }
     }
 
-    public void AssignResult(int i, List<int> o)
+    public void AssignResult(int reelIndex, List<int> icons)
     {
-        index = i;
-        result = o;
+        index = reelIndex;
+        result = icons;
 
         for(int j = 0; j < result.Count; j++)
         {
@@ -128,7 +128,7 @@ public class SlotMachineStoneReelController : MonoBehaviour
         }
     }
 
-    void ArrangeIcon (bool t)
+    void ArrangeIcon (bool punch)
     {
         transform.position = new Vector3(transform.position.x, transform.position.y, 0);
         // Sorting by height makes the array order match the screen order again, which CheckWinRow
@@ -143,7 +143,7 @@ public class SlotMachineStoneReelController : MonoBehaviour
             ReelIconRef[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (-2 + i) * (int)ReelIconRef[0].GetComponent<RectTransform>().rect.height);
         }
 	 
-        if (t)
+        if (punch)
         {
             iTween.PunchPosition(IconHolder, iTween.Hash("y", -0.5f, "time", 0.3f, "easetype", "linear"));
         }
