@@ -68,14 +68,14 @@ public class SicboBetBoard : MonoBehaviour {
     }
 
     /// <summary>
-    /// i is "a,b" and is compared in that order with the button's Value, so both sides must store
+    /// pair is "a,b" and is compared in that order with the button's Value, so both sides must store
     /// the lower face first.
     /// </summary>
-    public SicboBetButton GetAnyTwo(string i){
-        string[] index = i.Split(new char[]{','});
+    public SicboBetButton GetAnyTwo(string pair){
+        string[] faces = pair.Split(new char[]{','});
         if(AnyTwo.Length == 15){
             for(int ii = 0; ii < AnyTwo.Length; ii++){
-                if(AnyTwo[ii].Value.SequenceEqual(new int[]{int.Parse(index[0]),int.Parse(index[1])})){
+                if(AnyTwo[ii].Value.SequenceEqual(new int[]{int.Parse(faces[0]),int.Parse(faces[1])})){
                     return AnyTwo[ii];
                 }
             }
@@ -112,21 +112,21 @@ public class SicboBetBoard : MonoBehaviour {
         if(b){
         }
         // Buttons are enabled whatever b is.
-        DisableBetButton(true);
+        SetBetButtonsEnabled(true);
     }
     
     public void NoMoreBet(){
-        DisableBetButton(false);
+        SetBetButtonsEnabled(false);
     }
 
     /// <summary>
     /// true enables the buttons. Replaying Normal also clears any Win animation left from the last
     /// round.
     /// </summary>
-    private void DisableBetButton(bool bet){
+    private void SetBetButtonsEnabled(bool enabled){
         GameObject[] btn = GameObject.FindGameObjectsWithTag("BetButton");
         foreach(GameObject b in btn){
-            b.GetComponent<UnityEngine.UI.Button>().enabled = bet;
+            b.GetComponent<UnityEngine.UI.Button>().enabled = enabled;
             b.GetComponent<Animator>().Play("Normal");
         }
     }

@@ -126,8 +126,7 @@ public class SicboController : MonoBehaviour {
         //check triple
         bool triple = true;
         int i2 = 1;
-        int firstValue = 0;
-        firstValue = result[0];
+        int firstValue = result[0];
         for(; i2 < result.Length; i2++){
             if(result[i2]!=firstValue){
                 triple = false;
@@ -141,22 +140,21 @@ public class SicboController : MonoBehaviour {
         }
 
         //check double
-        List<int> processed = new List<int>();
+        List<int> doubles = new List<int>();
         // Each repeated face is listed once. Both 4,4,4 and 4,4,6 give [4].
         i2 = 0;
         for(; i2 < result.Length - 1; i2++){
-            firstValue = i2 + 1;
-            for(; firstValue < result.Length; firstValue++){
-                if(result[i2] == result[firstValue] && !processed.Contains(result[i2])){
-                    processed.Add(result[i2]);
+            for(int j = i2 + 1; j < result.Length; j++){
+                if(result[i2] == result[j] && !doubles.Contains(result[i2])){
+                    doubles.Add(result[i2]);
                 }
             }
         }
 
         i2=0;
-        for(; i2 < processed.Count; i2 ++){
-            print(Board.GetDouble(processed[i2]).gameObject.name);
-            totalWin += Board.GetDouble(processed[i2]).GetPayout();
+        for(; i2 < doubles.Count; i2 ++){
+            print(Board.GetDouble(doubles[i2]).gameObject.name);
+            totalWin += Board.GetDouble(doubles[i2]).GetPayout();
         }
 
 
@@ -167,23 +165,22 @@ public class SicboController : MonoBehaviour {
             totalWin += totalButton.GetPayout();
         }
         //check any two
-        List<string> process = new List<string>();
+        List<string> pairs = new List<string>();
         // Only distinct faces form pairs, and each pair once. For example, 1,1,3 yields "1,3" a
         // single time.
         i2 = 0;
         for(; i2 < result.Length - 1; i2++){
-            firstValue = i2 + 1;
-            for(; firstValue < result.Length; firstValue++){
-                if(result[i2] != result[firstValue] && !process.Contains(result[i2] + "," + result[firstValue])){
-                    process.Add(result[i2] + "," + result[firstValue]);
+            for(int j = i2 + 1; j < result.Length; j++){
+                if(result[i2] != result[j] && !pairs.Contains(result[i2] + "," + result[j])){
+                    pairs.Add(result[i2] + "," + result[j]);
                 }
             }
         }
 
         i2=0;
-        for(; i2 < process.Count; i2 ++){
-            print(Board.GetAnyTwo(process[i2]));
-            totalWin += Board.GetAnyTwo(process[i2]).GetPayout();
+        for(; i2 < pairs.Count; i2 ++){
+            print(Board.GetAnyTwo(pairs[i2]));
+            totalWin += Board.GetAnyTwo(pairs[i2]).GetPayout();
         }
 
         //check any one

@@ -38,26 +38,26 @@ public class SicboEffect : MonoBehaviour {
     }
 
     /// <summary>
-    /// After a 1 s delay, over 1 s, the balance counts up by wa while the win amount counts down to
+    /// After a 1 s delay, over 1 s, the balance counts up by win while the win amount counts down to
     /// 0.
     /// </summary>
-    public void AnimateWinBalance(float b,float wa){
-        iTween.ValueTo(gameObject,iTween.Hash("delay",1,"from",b, "to", b + wa, "time",1,"easetype","linear","onupdate","SetBalance"));
-        iTween.ValueTo(gameObject,iTween.Hash("delay",1,"from",wa, "to", 0, "time",1,"easetype","linear","onupdate","SetWinAmount"));
+    public void AnimateWinBalance(float startBalance,float win){
+        iTween.ValueTo(gameObject,iTween.Hash("delay",1,"from",startBalance, "to", startBalance + win, "time",1,"easetype","linear","onupdate","SetBalance"));
+        iTween.ValueTo(gameObject,iTween.Hash("delay",1,"from",win, "to", 0, "time",1,"easetype","linear","onupdate","SetWinAmount"));
     }
 
     /// <summary>
-    /// Pops the big-win text up from zero scale and counts it from 0 to wa over 1 s, then
+    /// Pops the big-win text up from zero scale and counts it from 0 to win over 1 s, then
     /// TextBigWinMove runs.
     /// </summary>
-    public void AnimateWin(int b, int wa){
-        winAmount = wa;
-        balance = b;
+    public void AnimateWin(int startBalance, int win){
+        winAmount = win;
+        balance = startBalance;
         TextBigWin.transform.localScale = Vector3.zero;
         TextBigWin.rectTransform.anchoredPosition = new Vector2(0,45);
         TextBigWin.gameObject.SetActive(true);
         iTween.ScaleTo(TextBigWin.gameObject, iTween.Hash("x", 1,"y",1,"z",1,"time",1,"easetype",iTween.EaseType.easeOutBack));
-        iTween.ValueTo(gameObject,iTween.Hash("from",0,"to",wa,"time",1,"easetype","linear","onupdate","UpdateTextBigWin","oncomplete","TextBigWinMove"));
+        iTween.ValueTo(gameObject,iTween.Hash("from",0,"to",win,"time",1,"easetype","linear","onupdate","UpdateTextBigWin","oncomplete","TextBigWinMove"));
     }
 
     private void TextBigWinMove(){

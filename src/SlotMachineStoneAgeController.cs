@@ -252,7 +252,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
 
         // The result must hold at least TotalReel * TotalRow comma-separated symbols, or indexing
         // below runs past the end of the array.
-        String[] temp = result.Split(',');
+        String[] symbols = result.Split(',');
 
         int j, i = 0;
         #region assign result to column
@@ -267,7 +267,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
                 int resultIndex = j + (TotalReel * i);
                 // Inserting at the front reverses the order, so the last server row ends up first
                 // in the reel's result list.
-                col.Insert(0, ConvertToNum(temp[resultIndex]));
+                col.Insert(0, ConvertToNum(symbols[resultIndex]));
             }
             reels[j].GetComponent<SlotMachineStoneReelController>().AssignResult(j, col);
         }
@@ -594,7 +594,7 @@ public class SlotMachineStoneAgeController : MonoBehaviour
 			return;
 		}
 
-		bool temp = true, newGame = false;
+		bool newGame = false;
         Dictionary<string, object> jsonDictionary = JsonConvert.DeserializeObject<Dictionary<string, object>>(r);
 
         if (jsonDictionary.ContainsKey("slotArcadeResult"))
@@ -616,7 +616,6 @@ public class SlotMachineStoneAgeController : MonoBehaviour
             {
                 print(slotArcadeResult["error"]);
                 ErrorNoticeController.Instance.DisplayError(slotArcadeResult["error"]);
-                temp = false;
             }
             if (slotArcadeResult["kick"] != null && int.Parse(slotArcadeResult["kick"]) == 1)
             {
@@ -1046,41 +1045,41 @@ public class SlotMachineStoneAgeController : MonoBehaviour
     {
         // Pay line numbers from the server count from 1, while SlotLine is indexed from 0.
         i--;
-        Dictionary<int, int> column = new Dictionary<int, int>();
+        Dictionary<int, int> symbolCounts = new Dictionary<int, int>();
         int j, wilds = 0;
 
-        string[] col = LineManager.SlotLine[i].PositionLine.Split(',');
+        string[] positions = LineManager.SlotLine[i].PositionLine.Split(',');
 
-        for (j = 0; j < col.Length; j++)
+        for (j = 0; j < positions.Length; j++)
         {
             // The position values in PositionLine index into this reel's result list, so they must
             // stay below TotalRow.
-            int val = reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(col[j])];
-            if (column.ContainsKey(val))
-                column[val]++;
+            int symbol = reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(positions[j])];
+            if (symbolCounts.ContainsKey(symbol))
+                symbolCounts[symbol]++;
             else
-                column[val] = 1;
+                symbolCounts[symbol] = 1;
 
-            if (val == 11)// wild appear
+            if (symbol == 11)// wild appear
                 wilds++;
 
             reels[j].GetComponent<SlotMachineStoneReelController>().StopAnimation();
         }
 
-        foreach (KeyValuePair<int, int> entry in column)
+        foreach (KeyValuePair<int, int> entry in symbolCounts)
         {
             // Wilds count toward every symbol on the line, so a line with one E and one Wild meets
             // E's minimum of 2. Wild (11) also gets its own entry, and MinIconToWin returns -1 for
             // it, which is always at or below its count.
             if (MinIconToWin(entry.Key) <= entry.Value + wilds)
             {
-                for (j = 0; j < col.Length; j++)
+                for (j = 0; j < positions.Length; j++)
                 {
-                    if (reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(col[j])] == int.Parse(entry.Key.ToString()) || reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(col[j])] == 11)
+                    if (reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(positions[j])] == entry.Key || reels[j].GetComponent<SlotMachineStoneReelController>().result[int.Parse(positions[j])] == 11)
                     {
                         // The icon index is shifted by one because AssignResult draws result[j] on
                         // ReelIconRef[1 + j], leaving icon 0 as the slot above the visible rows.
-                        reels[j].GetComponent<SlotMachineStoneReelController>().ReelIconRef[int.Parse(col[j]) + 1].GetComponent<SlotMachineIconController>().PlayAnimation();
+                        reels[j].GetComponent<SlotMachineStoneReelController>().ReelIconRef[int.Parse(positions[j]) + 1].GetComponent<SlotMachineIconController>().PlayAnimation();
                     }
                 }
             }

@@ -7,19 +7,19 @@ public class WukongHistoryController : MonoBehaviour {
 	public Image[]	Symbols;
 	public Image[]	PBTs;
 
-	public void UpdateHistory(string h) {
+	public void UpdateHistory(string history) {
 		// Rounds are "symbol#colour#pbt" joined by '|'; an empty history splits into one empty round.
-		string[] rounds = h.Split('|');
+		string[] rounds = history.Split('|');
 		for (int i = 0; i < Colours.Length; i++) {
 			bool shown = i < rounds.Length && rounds[i] != string.Empty;
 			Colours[i].gameObject.SetActive(shown);
 			if (!shown)
 				continue;
 
-			string[] r = rounds[i].Split('#');
-			Symbols[i].sprite = WukongMainController.Instance.Icons[int.Parse(r[0])];
-			Colours[i].sprite = WukongMainController.Instance.ColorBackground[int.Parse(r[1])];
-			PBTs[i].sprite = WukongMainController.Instance.PBTIcons[int.Parse(r[2])];
+			string[] fields = rounds[i].Split('#');
+			Symbols[i].sprite = WukongMainController.Instance.Icons[int.Parse(fields[0])];
+			Colours[i].sprite = WukongMainController.Instance.ColorBackground[int.Parse(fields[1])];
+			PBTs[i].sprite = WukongMainController.Instance.PBTIcons[int.Parse(fields[2])];
 		}
 	}
 }

@@ -106,12 +106,12 @@ public class WukongMainController : MonoBehaviour {
 			BetButtons[result[0][0] * 3 + result[0][1]].GetComponent<WuKongBetButton>().Win();
 			BetButtons[BetButtons.Length - 3 + result[0][2]].GetComponent<WuKongBetButton>().Win();
 			
-			float totalWin1 = BetButtons[result[0][0] * 3 + result[0][1]].GetComponent<WuKongBetButton>().GetWin();
-			float totalWin2 = BetButtons[BetButtons.Length - 3 + result[0][2]].GetComponent<WuKongBetButton>().GetWin();
+			float symbolWin = BetButtons[result[0][0] * 3 + result[0][1]].GetComponent<WuKongBetButton>().GetWin();
+			float pbtWin = BetButtons[BetButtons.Length - 3 + result[0][2]].GetComponent<WuKongBetButton>().GetWin();
 			
 			// This replaces the winamt value stored from the server with the sum of the two
 			// winning buttons' payouts.
-			totalWin = totalWin1 + totalWin2;
+			totalWin = symbolWin + pbtWin;
 			TextWinAmount.text = totalWin.ToString();
 
 			GameObjectBetScreen.SetActive(true);
@@ -124,7 +124,7 @@ public class WukongMainController : MonoBehaviour {
 		}
 	}
 	
-	void ShowSpinninngScreen() {		
+	void ShowSpinningScreen() {		
 		foreach (GameObject o in SpinIcons)
 			o.GetComponent<WuKongSpinIcon>().Reset();
 		
@@ -245,14 +245,14 @@ public class WukongMainController : MonoBehaviour {
 	
 	public void StopSpinPBTUpdate(float v) {
 		if(v - stopPBTIndex >= 1) {
-			stopPBTIndex += (int)v - stopPBTIndex;
+			stopPBTIndex = (int)v;
 			NextPBTIcon();
 		}
 	}
 	
 	public void StopSpinUpdate(float v) {
 		if(v - stopIndex >= 1) {
-			stopIndex += (int)v - stopIndex;
+			stopIndex = (int)v;
 			GetComponent<AudioSource>().PlayOneShot(AudioDatabase.Instance.GetAudioClip("spin_slow"));
 			NextIcon();
 		}
@@ -337,8 +337,7 @@ public class WukongMainController : MonoBehaviour {
 			LoadingController.Instance().ShowLoading();
 				
 		MonkeyApiController.myCallback += new MonkeyApiController.Callback (ExitResult);
-		// 8 is the same value as GameID.
-		MonkeyApiController.ExitGame(MainController.Instance().ssid, MainController.Instance ().username, 8);
+		MonkeyApiController.ExitGame(MainController.Instance().ssid, MainController.Instance ().username, GameID);
 	}
 	
 	public void Guide(bool open) {
@@ -406,14 +405,13 @@ public class WukongMainController : MonoBehaviour {
 		
 		// The previous icon is masked, wrapping from index 0 to the last one, and the current icon
 		// is unmasked.
-		int falseIndex = currentIndex - 1;
-		if(falseIndex < 0)
-			falseIndex += SpinIcons.Length;
+		int previousIndex = currentIndex - 1;
+		if(previousIndex < 0)
+			previousIndex += SpinIcons.Length;
 		
-		SpinIcons[falseIndex].SendMessage("HideMask", true);
+		SpinIcons[previousIndex].SendMessage("HideMask", true);
 		SpinIcons[currentIndex].SendMessage("HideMask", false);
 		
-		SpinIcons[currentIndex].SendMessage("HideMask", false);
 		currentIndex ++;
 		if(currentIndex == SpinIcons.Length)
 			currentIndex = 0;
@@ -443,28 +441,28 @@ public class WukongMainController : MonoBehaviour {
 			return;
 		}
 		
-		var Result = JsonConvert.DeserializeObject<Dictionary<string, object>> (s);
+		var json = JsonConvert.DeserializeObject<Dictionary<string, object>> (s);
 
-		if (Result.ContainsKey ("auth")) {
-			print (Result["auth"]);
-			var Result_auth = JsonConvert.DeserializeObject<Dictionary<string, string>> (Result ["auth"].ToString ());
+		if (json.ContainsKey ("auth")) {
+			print (json["auth"]);
+			var auth = JsonConvert.DeserializeObject<Dictionary<string, string>> (json ["auth"].ToString ());
 
 			// Order matters: a kick returns to Login and a dead game returns to GameContent, both
 			// before the player fields are read. An error message alone does not stop the exit.
-			if (Result_auth.ContainsKey ("kick") && int.Parse (Result_auth ["kick"]) == 1) {
-				if(!Result_auth.ContainsKey("kickMsg") || Result_auth["kickMsg"] == null || Result_auth["kickMsg"] == string.Empty) {
+			if (auth.ContainsKey ("kick") && int.Parse (auth ["kick"]) == 1) {
+				if(!auth.ContainsKey("kickMsg") || auth["kickMsg"] == null || auth["kickMsg"] == string.Empty) {
 					print ("Kick reason not specify!");
 					ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
 				}
 				else {
-					print (Result_auth ["kickMsg"]);	
-					ErrorNoticeController.Instance.DisplayError(Result_auth["kickMsg"]);
+					print (auth ["kickMsg"]);	
+					ErrorNoticeController.Instance.DisplayError(auth["kickMsg"]);
 				}
 				Application.LoadLevelAsync("Login");
 				return;
 			}
 				
-			if (Result_auth.ContainsKey ("die") && Result_auth ["die"] != null && Result_auth ["die"] != string.Empty && int.Parse (Result_auth ["die"]) == 1) {
+			if (auth.ContainsKey ("die") && auth ["die"] != null && auth ["die"] != string.Empty && int.Parse (auth ["die"]) == 1) {
 				print ("Game is dead!");
 				
 				ErrorNoticeController.Instance.DisplayError("Game is offline");
@@ -472,28 +470,28 @@ public class WukongMainController : MonoBehaviour {
 				return;
 			}
 			
-			if (Result_auth.ContainsKey ("error") && Result_auth ["error"] != null && Result_auth ["error"] != string.Empty) {
-				print (Result_auth ["error"]);
+			if (auth.ContainsKey ("error") && auth ["error"] != null && auth ["error"] != string.Empty) {
+				print (auth ["error"]);
 				
-				ErrorNoticeController.Instance.DisplayError(Result_auth ["error"]);
+				ErrorNoticeController.Instance.DisplayError(auth ["error"]);
 			}
 			
-			if (Result_auth.ContainsKey("playerid"))
-				MainController.Instance().playerid = Result_auth["playerid"];
+			if (auth.ContainsKey("playerid"))
+				MainController.Instance().playerid = auth["playerid"];
 			else{
 				print("player id not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 			}
 			
-			if (Result_auth.ContainsKey("ucurrency"))
-				MainController.Instance().ucurrency = Result_auth["ucurrency"];
+			if (auth.ContainsKey("ucurrency"))
+				MainController.Instance().ucurrency = auth["ucurrency"];
 			else{
 				print("currency not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 			}
 			
-			if (Result_auth.ContainsKey("username"))
-				MainController.Instance().username = Result_auth["username"];
+			if (auth.ContainsKey("username"))
+				MainController.Instance().username = auth["username"];
 			else{
 				print("username not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
@@ -503,7 +501,7 @@ public class WukongMainController : MonoBehaviour {
 		Application.LoadLevelAsync ("GameContent");
 	}
 	
-	private void LoadHistoryResult(string rresult) {
+	private void LoadHistoryResult(string reply) {
 		EventSystem.SetActive(true);
 		
 		LoadingController.Instance().HideLoading();
@@ -515,53 +513,53 @@ public class WukongMainController : MonoBehaviour {
 
     	// The failure marker is checked before parsing, so that reply never goes to the JSON
     	// parser.
-    	if(rresult.IndexOf("connectionfail") > -1) {
+    	if(reply.IndexOf("connectionfail") > -1) {
 			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
 			return;
 		}
 
-		print (rresult);
+		print (reply);
 		
-		var Result = JsonConvert.DeserializeObject<Dictionary<string, object>> (rresult);
-		if (Result.ContainsKey ("slotArcadeResult")) {
-			print (Result["slotArcadeResult"]);
-			var Result_detail = JsonConvert.DeserializeObject<Dictionary<string, string>> (Result["slotArcadeResult"].ToString());
+		var json = JsonConvert.DeserializeObject<Dictionary<string, object>> (reply);
+		if (json.ContainsKey ("slotArcadeResult")) {
+			print (json["slotArcadeResult"]);
+			var detail = JsonConvert.DeserializeObject<Dictionary<string, string>> (json["slotArcadeResult"].ToString());
 			// A reply whose requestid differs from the last generated one is dropped before any
 			// balance or result is applied.
-			if(Result_detail.ContainsKey("requestid") && !MainController.IsSameRequestID(Result_detail["requestid"])) {
+			if(detail.ContainsKey("requestid") && !MainController.IsSameRequestID(detail["requestid"])) {
 				print("Security breached, abondon ship!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 				return;
 			}
 
-			if (Result_detail.ContainsKey("die") && Result_detail["die"] != null && int.Parse (Result_detail["die"]) == 1) {
+			if (detail.ContainsKey("die") && detail["die"] != null && int.Parse (detail["die"]) == 1) {
 				print ("Game is dead!");
 				ErrorNoticeController.Instance.DisplayError("Game is offline");
 				Application.LoadLevelAsync("GameContent");
 				return;
 			}
 			
-			if (Result_detail.ContainsKey("error") && Result_detail["error"] != null) {
-				print (Result_detail["error"]);
+			if (detail.ContainsKey("error") && detail["error"] != null) {
+				print (detail["error"]);
 				
-				ErrorNoticeController.Instance.DisplayError(Result_detail["error"]);
+				ErrorNoticeController.Instance.DisplayError(detail["error"]);
 			}
 			
-			if (Result_detail.ContainsKey("kick") && int.Parse(Result_detail["kick"]) == 1) {
-				if(!Result_detail.ContainsKey("kickMsg") || Result_detail["kickMsg"] == string.Empty || Result_detail["kickMsg"] == null) {
+			if (detail.ContainsKey("kick") && int.Parse(detail["kick"]) == 1) {
+				if(!detail.ContainsKey("kickMsg") || detail["kickMsg"] == string.Empty || detail["kickMsg"] == null) {
 					print ("Kick reason not specify!");
 					ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
 				}
 				else {
-					print (Result_detail["kickMsg"]);	
-					ErrorNoticeController.Instance.DisplayError(Result_detail["kickMsg"]);
+					print (detail["kickMsg"]);	
+					ErrorNoticeController.Instance.DisplayError(detail["kickMsg"]);
 				}
 				Application.LoadLevelAsync("Login");
 				return;
 			}
 
-			if (Result_detail.ContainsKey ("history")) {
-				history = Result_detail["history"];
+			if (detail.ContainsKey ("history")) {
+				history = detail["history"];
 			}
 			else {
 				print ("There must be a history to tell!");
@@ -572,30 +570,30 @@ public class WukongMainController : MonoBehaviour {
 			// The same handler serves the startup history load and placed bets. Only a reply
 			// carrying a non-empty "result" ("a#b#c") starts a spin.
 			bool noResult = false;
-			if (!Result_detail.ContainsKey("result")) {
+			if (!detail.ContainsKey("result")) {
 				noResult = true;
 			}
-			else if (Result_detail["result"] == string.Empty) {
+			else if (detail["result"] == string.Empty) {
 				noResult = true;
 			}
 			else {
-				string[] aResult = Result_detail["result"].Split('#');
-				result.Add(new int[]{int.Parse(aResult[0]), int.Parse(aResult[1]), int.Parse(aResult[2])});
+				string[] parts = detail["result"].Split('#');
+				result.Add(new int[]{int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2])});
 			}
 			if (!noResult) {
-				if (Result_detail.ContainsKey("winamt") == false) {
+				if (detail.ContainsKey("winamt") == false) {
 					print ("Time to pay back!");
 					totalWin = 0;
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 					return;
 				} 
-				totalWin = float.Parse(Result_detail["winamt"], System.Globalization.CultureInfo.InvariantCulture);
-				if (Result_detail.ContainsKey ("playernewbalance") == false) {
+				totalWin = float.Parse(detail["winamt"], System.Globalization.CultureInfo.InvariantCulture);
+				if (detail.ContainsKey ("playernewbalance") == false) {
 					print ("How are you going to play if you don have credit?");
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 					return;
 				}
-				MainController.Instance().balance = float.Parse(Result_detail["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
+				MainController.Instance().balance = float.Parse(detail["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			if (noResult) {
@@ -608,7 +606,7 @@ public class WukongMainController : MonoBehaviour {
 				TextBalance.text = MainController.Instance().balance.ToString("f2");
 			}
 			else {
-				ShowSpinninngScreen();
+				ShowSpinningScreen();
 			}
 		}
 		else {
