@@ -249,10 +249,10 @@ public class BaccaratMain : MonoBehaviour {
 
 
 	/// <summary>
-	/// v is the area index: 0 player, 1 tie, 2 banker, the same order as the pay rate and amount
-	/// strings sent in Demo.
+	/// area is the area index: 0 player, 1 tie, 2 banker, the same order as the pay rate and amount
+	/// strings sent in SendBet.
 	/// </summary>
-	public void PlaceBet(int v)
+	public void PlaceBet(int area)
 	{
 		if (totalBet+currentChipValue > MaximumBet)
 		{
@@ -267,7 +267,7 @@ public class BaccaratMain : MonoBehaviour {
 			return;
 		}
 		GetComponent<AudioSource>().PlayOneShot(AudioPlaceBet);
-		switch (v)
+		switch (area)
 		{
 		case 0:
 			playerBet+=currentChipValue;
@@ -282,7 +282,7 @@ public class BaccaratMain : MonoBehaviour {
 			BetBankerArea.PlaceChip(new Vector2 (ChipReferencePoint[chipIndex].position.x , ChipReferencePoint[chipIndex].position.y) , chipIndex);
 			break;
 		}
-		currentAreaBet.Add (v);		
+		currentAreaBet.Add (area);		
 		currentChipIndex.Add (chipIndex);
 		
 		totalBet = playerBet+tieBet+bankerBet;
@@ -299,15 +299,15 @@ public class BaccaratMain : MonoBehaviour {
 		RebetButton.SetActive (false);
 	}
 
-	public void ChangeChipValue(int v)
+	public void ChangeChipValue(int index)
 	{
 		GetComponent<AudioSource>().PlayOneShot(AudioPlaceBet);
-		currentChipValue = ChipValue[v];
-		chipIndex = v;
+		currentChipValue = ChipValue[index];
+		chipIndex = index;
 	}
 	public void NextMatch()
 	{
-		Demo ();
+		SendBet ();
 	}
 
 	/// <summary>
@@ -317,7 +317,7 @@ public class BaccaratMain : MonoBehaviour {
 	public void Deal()
 	{		
 		playerCredit-=totalBet;		
-		Demo ();
+		SendBet ();
 	}
 
 	/// <summary>
@@ -336,8 +336,8 @@ public class BaccaratMain : MonoBehaviour {
 		TextCredit.text = playerCredit.ToString("f2");
 		CancelButton.SetActive (false);
 		DealButton.SetActive (false);
-		GameObject[] g = GameObject.FindGameObjectsWithTag ("BetButton");
-		foreach (GameObject go in g)
+		GameObject[] betButtons = GameObject.FindGameObjectsWithTag ("BetButton");
+		foreach (GameObject go in betButtons)
 		{
 			go.GetComponent<DragonTigerBetButton>().Reset();
 			go.GetComponent<Button>().interactable = true;
@@ -359,7 +359,7 @@ public class BaccaratMain : MonoBehaviour {
 		}
 		if (prevAreaBet == null || prevChipIndex == null)
 			return;
-		int i=0;//current chip count	
+		int i=0;
 		currentAreaBet = prevAreaBet;
 		currentChipIndex = prevChipIndex;
 		// totalBet is set from previousBet while the area sums are rebuilt below by adding to
@@ -411,8 +411,8 @@ public class BaccaratMain : MonoBehaviour {
 		RebetButton.SetActive (true);
 		CancelButton.SetActive (false);
 		DealButton.SetActive (false);
-		GameObject[] g = GameObject.FindGameObjectsWithTag ("BetButton");
-		foreach (GameObject go in g)
+		GameObject[] betButtons = GameObject.FindGameObjectsWithTag ("BetButton");
+		foreach (GameObject go in betButtons)
 		{
 			go.GetComponent<DragonTigerBetButton>().Reset();
 			go.GetComponent<Button>().interactable = true;
@@ -423,8 +423,8 @@ public class BaccaratMain : MonoBehaviour {
 		{			
 			// Cards are parked off screen, player cards to the left and banker cards to the right,
 			// one unit apart so they do not overlap.
-			PlayerCards[i].transform.position = new Vector3(-15 - i*1,0.75f,PlayerCards[i].transform.position.z);
-			BankerCards[i].transform.position = new Vector3(15 + i*1,0.75f,BankerCards[i].transform.position.z);
+			PlayerCards[i].transform.position = new Vector3(-15 - i,0.75f,PlayerCards[i].transform.position.z);
+			BankerCards[i].transform.position = new Vector3(15 + i,0.75f,BankerCards[i].transform.position.z);
 			PlayerCards[i].Reset();
 			BankerCards[i].Reset();			
 		}
@@ -440,13 +440,13 @@ public class BaccaratMain : MonoBehaviour {
 	/// Sends the bet to the server; ReturnedResult gets the reply. Input stays off until a reply
 	/// comes or the round ends.
 	/// </summary>
-	void Demo()
+	void SendBet()
 	{
 		EventSystem.SetActive(false);
 		CancelButton.SetActive (false);
 		DealButton.SetActive (false);
-		GameObject[] g = GameObject.FindGameObjectsWithTag ("BetButton");
-		foreach (GameObject go in g)
+		GameObject[] betButtons = GameObject.FindGameObjectsWithTag ("BetButton");
+		foreach (GameObject go in betButtons)
 		{
 			go.GetComponent<Button>().interactable = false;
 		}
@@ -459,10 +459,10 @@ public class BaccaratMain : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Draws random hands until the local outcome equals the server's winner i (1 player, 2 tie, 3
-	/// banker); each retry recurses, so any other value of i never ends.
+	/// Draws random hands until the local outcome equals the server's winner serverWinner (1 player, 2 tie, 3
+	/// banker); each retry recurses, so any other value of serverWinner never ends.
 	/// </summary>
-	private void GenerateResult(int i)
+	private void GenerateResult(int serverWinner)
 	{
 		// Third-card slots are zeroed so a value above 0 later means a third card was dealt.
 		playerPoint = bankerPoint = pCardPoint[2] = bCardPoint[2] = 0;
@@ -523,9 +523,9 @@ public class BaccaratMain : MonoBehaviour {
 				winner = WinnerDecider();
 			}
 		}
-		if (i!=winner)
+		if (serverWinner!=winner)
 		{
-			GenerateResult(i);
+			GenerateResult(serverWinner);
 			return;
 		}
 		print ("winner is "+winner);		
@@ -837,7 +837,7 @@ public class BaccaratMain : MonoBehaviour {
 					winner = -1;
 					else
 					{
-						winner = int.Parse(slots["result"].ToString());
+						winner = int.Parse(slots["result"]);
 						NoResult = false;
 					}
 					

@@ -24,18 +24,18 @@ public class DragonTigerApi : MonoBehaviour
     {
         if (instance == null)
         {
-            GameObject go = new GameObject("Monkey API Controller");
+            GameObject go = new GameObject("Dragon Tiger API Controller");
             instance = go.AddComponent<DragonTigerApi>();
         }
         return instance;
     }
 
-    public static void GetResult(string ssid, string playerid, int slotid, int isfreegame, string requestid, string payrate, string betamt)
+    public static void GetResult(string ssid, string playerid, int gameid, int isfreegame, string requestid, string payrate, string betamt)
     {
         var form = new WWWForm();
         form.AddField("ssid", ssid);
         form.AddField("playerid", playerid);
-        form.AddField("gameid", slotid);
+        form.AddField("gameid", gameid);
         form.AddField("isfreegame", isfreegame);
         form.AddField("requestid", requestid);
         form.AddField("payrate", payrate);

@@ -59,7 +59,7 @@ public class DragonTigerBetButton : MonoBehaviour
                 // the coroutine started, not chips placed during the one-second wait.
                 child.gameObject.tag = "Delete";
                 // Drops each chip 999 units below, out of view, before it is destroyed.
-                iTween.MoveTo(child.gameObject, iTween.Hash("y", child.gameObject.transform.localPosition.y - 999,
+                iTween.MoveTo(child.gameObject, iTween.Hash("y", child.localPosition.y - 999,
                                                             "islocal", true, "time", 0.5f, "easetype", "linear"));
             }
             StartCoroutine(DestroyChilds());

@@ -17,7 +17,7 @@ public class DragonTigerCard : MonoBehaviour
     /// <summary>
     /// Holds suit in [0] and rank in [1] between Reveal and the NumberShift callback.
     /// </summary>
-    int[] Number = new int[2];
+    int[] face = new int[2];
     // Use this for initialization
     void Start()
     {
@@ -26,7 +26,7 @@ public class DragonTigerCard : MonoBehaviour
         transform.Find("Front").GetComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent"));
         transform.Find("Front").GetComponent<MeshRenderer>().material.mainTexture = SuittTexture;
         // One cell of a 13-by-4 suit texture: 1/13 wide (0.0769) and 1/4 high.
-        transform.Find("Front").GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(0.07692308f, 0.25f);
+        transform.Find("Front").GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(DragonTigerMain.SuitWidth, DragonTigerMain.SuitHeight);
 
         // Starts 10 units to the side given by Direction, off its slot, so CardMoveIn can slide it
         // across.
@@ -50,10 +50,10 @@ public class DragonTigerCard : MonoBehaviour
         iTween.MoveTo(this.gameObject, iTween.Hash("y", 9, "time", 0.4f, "easetype", "linear"));
     }
 
-    public void Reveal(int type, int number)
+    public void Reveal(int suit, int rank)
     {
-        Number[0] = type;
-        Number[1] = number;
+        face[0] = suit;
+        face[1] = rank;
         // Turns edge-on first; the face texture is swapped at -90 degrees, where it cannot be
         // seen.
         iTween.RotateTo(this.gameObject, iTween.Hash("y", -90, "time", 0.1f, "easetype", "linear", "oncomplete", "NumberShift"));
@@ -64,23 +64,23 @@ public class DragonTigerCard : MonoBehaviour
     void NumberShift()
     {
         float YShift = 0;
-        switch (Number[0])
+        switch (face[0])
         {
-            case 3:
+            case SPADE:
                 YShift = DragonTigerMain.SuitHeight * 3;
                 break;
-            case 2:
+            case HEART:
                 YShift = DragonTigerMain.SuitHeight * 2;
                 break;
-            case 0:
+            case DIAMOND:
                 YShift = DragonTigerMain.SuitHeight * 0;
                 break;
-            case 1:
+            case CLUB:
                 YShift = DragonTigerMain.SuitHeight * 1;
                 break;
         }
         // Rank 1 maps to column 0, e.g. rank 5 gives offset 4 * SuitWidth.
-        float XShift = DragonTigerMain.SuitWidth * (Number[1] - 1);
+        float XShift = DragonTigerMain.SuitWidth * (face[1] - 1);
 
         transform.FindChild("Front").GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(XShift, YShift));
         // Jumps to the matching edge-on angle so the second turn to 180 shows the new face.

@@ -34,25 +34,25 @@ public class DragonTigerHistoryController : MonoBehaviour
         return false;
     }
 
-    public void AssignResultHistory(string r)
+    public void AssignResultHistory(string history)
     {
-		print(r + "    " + r.Length);
+		print(history + "    " + history.Length);
 
-        // A null string throws at r.Length before the null check is reached.
-        if (r.Length > 0 && r != null)
+        // A null string throws at history.Length before the null check is reached.
+        if (history.Length > 0 && history != null)
         {
             // Separators are dropped and the newest 14 digits are kept, filling the 7 by 2 grid.
-            string ts = r.Replace("|", string.Empty);
-            if(ts.Length > 14)
+            string digits = history.Replace("|", string.Empty);
+            if(digits.Length > 14)
             {
-                ts = ts.Substring(ts.Length - 14);
+                digits = digits.Substring(digits.Length - 14);
             }
 
-            for (int i = 0; i < ts.Length; i++)
+            for (int i = 0; i < digits.Length; i++)
             {
                 // Reads from the last digit backwards, so the string's final result fills slot
                 // [0][0]; with 2 per row, i = 5 goes to row 2, column 1.
-                result[i / result[0].Count][i % result[0].Count] = int.Parse(ts.Substring(ts.Length - 1 - i, 1));
+                result[i / result[0].Count][i % result[0].Count] = int.Parse(digits.Substring(digits.Length - 1 - i, 1));
             }
 
         }
@@ -67,7 +67,7 @@ public class DragonTigerHistoryController : MonoBehaviour
         if (open)
             to = 0;
         else
-            to = -HistoryImage.GetComponent<RectTransform>().rect.width;
+            to = -HistoryImage.rect.width;
         open = !open;
         HistorySheet.SetActive(open);
 

@@ -143,52 +143,52 @@ public class DragonTigerMain : MonoBehaviour {
             return;
         }
 
-        Dictionary<string, object> dictionary_r = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
-        if (dictionary_r.ContainsKey("auth")) {
-            print(dictionary_r["auth"]);
+        Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+        if (json.ContainsKey("auth")) {
+            print(json["auth"]);
 
-            Dictionary<string, string> dictionary_r1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(dictionary_r["auth"].ToString());
+            Dictionary<string, string> auth = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["auth"].ToString());
 
-            if (dictionary_r1.ContainsKey("kick") && int.Parse(dictionary_r1["kick"]) == 1) {
-                if (dictionary_r1["kickMsg"] == null || dictionary_r1["kickMsg"] == string.Empty) {
+            if (auth.ContainsKey("kick") && int.Parse(auth["kick"]) == 1) {
+                if (auth["kickMsg"] == null || auth["kickMsg"] == string.Empty) {
                     print("Kick reason not specify!");
                     ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
                 } else {
-                    print(dictionary_r1["kickMsg"]);
-                    ErrorNoticeController.Instance.DisplayError(dictionary_r1["kickMsg"]);
+                    print(auth["kickMsg"]);
+                    ErrorNoticeController.Instance.DisplayError(auth["kickMsg"]);
                 }
                 Application.LoadLevelAsync("Login");
                 return;
             }
 
-            if (dictionary_r1.ContainsKey("die") && dictionary_r1["die"] != null && dictionary_r1["die"] != string.Empty) {
-                if (int.Parse(dictionary_r1["die"]) == 1) {
+            if (auth.ContainsKey("die") && auth["die"] != null && auth["die"] != string.Empty) {
+                if (int.Parse(auth["die"]) == 1) {
                     print("Game is dead!");
                     ErrorNoticeController.Instance.DisplayError("Game is offline");
                 }
             }
 
-            if (dictionary_r1.ContainsKey("error") && dictionary_r1["error"] != null) {
-                print(dictionary_r1["error"]);
-                ErrorNoticeController.Instance.DisplayError(dictionary_r1["error"]);
+            if (auth.ContainsKey("error") && auth["error"] != null) {
+                print(auth["error"]);
+                ErrorNoticeController.Instance.DisplayError(auth["error"]);
             }
 
-            if (dictionary_r1.ContainsKey("playerid")) {
-                MainController.Instance().playerid = dictionary_r1["playerid"];
+            if (auth.ContainsKey("playerid")) {
+                MainController.Instance().playerid = auth["playerid"];
             } else {
                 print("player id not found!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
             }
 
-            if (dictionary_r1.ContainsKey("ucurrency")) {
-                MainController.Instance().ucurrency = dictionary_r1["ucurrency"];
+            if (auth.ContainsKey("ucurrency")) {
+                MainController.Instance().ucurrency = auth["ucurrency"];
             } else {
                 print("currency not found!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
             }
 
-            if (dictionary_r1.ContainsKey("username")) {
-                MainController.Instance().username = dictionary_r1["username"];
+            if (auth.ContainsKey("username")) {
+                MainController.Instance().username = auth["username"];
             } else {
                 print("username not found!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
@@ -198,7 +198,7 @@ public class DragonTigerMain : MonoBehaviour {
     }
 
 
-    public void PlaceBet(int v) {
+    public void PlaceBet(int area) {
         if (totalBet + currentChipValue > MaxBet) {
             ErrorNoticeController.Instance.DisplayError("You can only bet not more than " + MaxBet + " credit.");
             return;
@@ -213,7 +213,7 @@ public class DragonTigerMain : MonoBehaviour {
         Audio.PlayOneShot(ChipPlaced);
 
 
-        switch (v) {
+        switch (area) {
             case 0:
                 dragonBet += currentChipValue;
                 BetDragonArea.PlaceChip(new Vector2(ChipReferencePoint[chipIndex].position.x, ChipReferencePoint[chipIndex].position.y), chipIndex);
@@ -229,7 +229,7 @@ public class DragonTigerMain : MonoBehaviour {
                 break;
         }
 
-        saveBetAreas.Add(v);
+        saveBetAreas.Add(area);
         saveBetChips.Add(chipIndex);
 
         totalBet = dragonBet + tieBet + tigerBet;
@@ -240,20 +240,20 @@ public class DragonTigerMain : MonoBehaviour {
         if (DealButton.GetComponent<Button>().interactable == false) {
             DealButton.GetComponent<Button>().interactable = true;
             iTween.ValueTo(this.gameObject, iTween.Hash("from", 0, "to", 1, "time", .25f, "easetype", iTween.EaseType.easeOutElastic, "onupdate", new System.Action<object>((value) => {
-                float v1 = (float)value;
-                DealButton.GetComponent<RectTransform>().localScale = new Vector3(v1, v1, v1);
+                float scale = (float)value;
+                DealButton.GetComponent<RectTransform>().localScale = new Vector3(scale, scale, scale);
             })));
         }
     }
 
-    public void ChangeChipValue(int v) {
+    public void ChangeChipValue(int index) {
         Audio.PlayOneShot(ChipSelected);
-        this.currentChipValue = ChipValue[v];
-        this.chipIndex = v;
+        this.currentChipValue = ChipValue[index];
+        this.chipIndex = index;
     }
 
     public void NextMatch() {
-        Demo();
+        SendBet();
     }
 
     public void Rebet() {
@@ -344,7 +344,7 @@ public class DragonTigerMain : MonoBehaviour {
         previousBet = totalBet;
         previousBetAreas = saveBetAreas;
         previousBetChips = saveBetChips;
-        Demo();
+        SendBet();
     }
 
     IEnumerator WinnerAnimation(Image winnerImage) {
@@ -394,7 +394,7 @@ public class DragonTigerMain : MonoBehaviour {
         TextWin.gameObject.SetActive(false);
     }
 
-    void Demo() {
+    void SendBet() {
 
         Audio.PlayOneShot(Button);
 
@@ -461,27 +461,27 @@ public class DragonTigerMain : MonoBehaviour {
         historyController.AssignResultHistory(history);
     }
 
-    void ResultGenerator(int r) {
+    void ResultGenerator(int winner) {
         while (true) {
             tigerPoint = UnityEngine.Random.Range(1, 14);
             dragonPoint = UnityEngine.Random.Range(1, 14);
-            if (r == 1 && tigerPoint > dragonPoint) {
+            if (winner == 1 && tigerPoint > dragonPoint) {
                 break;
-            } else if (r == 2) {
+            } else if (winner == 2) {
                 tigerPoint = dragonPoint;
                 break;
-            } else if (r != 1 && tigerPoint < dragonPoint) {
+            } else if (winner != 1 && tigerPoint < dragonPoint) {
                 break;
             }
         }
 
-        List<int> list = new List<int> { 0, 1, 2, 3 };
+        List<int> suits = new List<int> { 0, 1, 2, 3 };
 
-        tigerCardSymbol = list[UnityEngine.Random.Range(0, list.Count)];
+        tigerCardSymbol = suits[UnityEngine.Random.Range(0, suits.Count)];
 
-        list.RemoveAt(tigerCardSymbol);
+        suits.RemoveAt(tigerCardSymbol);
 
-        dragonCardSymbol = list[UnityEngine.Random.Range(0, list.Count)];
+        dragonCardSymbol = suits[UnityEngine.Random.Range(0, suits.Count)];
     }
 
     private void AdjustBalancePanelWidth() {
@@ -511,15 +511,15 @@ public class DragonTigerMain : MonoBehaviour {
             return;
         }
 
-        Dictionary<string, object> dictionary_r = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+        Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
 
-        if (dictionary_r.ContainsKey("slotArcadeResult")) {
-            print(dictionary_r["slotArcadeResult"]);
+        if (json.ContainsKey("slotArcadeResult")) {
+            print(json["slotArcadeResult"]);
 
-            Dictionary<string, string> dictionary_r1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(dictionary_r["slotArcadeResult"].ToString());
+            Dictionary<string, string> arcadeResult = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["slotArcadeResult"].ToString());
 
-            if (dictionary_r1["die"] != null) {
-                if (int.Parse(dictionary_r1["die"]) == 1) {
+            if (arcadeResult["die"] != null) {
+                if (int.Parse(arcadeResult["die"]) == 1) {
                     print("the game is dead!");
                     ErrorNoticeController.Instance.DisplayError("Game is offline.");
                     Application.LoadLevelAsync("GameContent");
@@ -527,19 +527,19 @@ public class DragonTigerMain : MonoBehaviour {
                 }
             }
 
-            if (dictionary_r1["error"] != null) {
-                print(dictionary_r1["error"]);
-                ErrorNoticeController.Instance.DisplayError(dictionary_r1["error"]);
+            if (arcadeResult["error"] != null) {
+                print(arcadeResult["error"]);
+                ErrorNoticeController.Instance.DisplayError(arcadeResult["error"]);
             }
 
-            if (dictionary_r1["kick"] != null) {
-                if (int.Parse(dictionary_r1["kick"]) == 1) {
+            if (arcadeResult["kick"] != null) {
+                if (int.Parse(arcadeResult["kick"]) == 1) {
                     print("Kick!");
-                    if (dictionary_r1["kickMsg"] != null) {
-                        if (dictionary_r1["kickMsg"].Length == 0) {
+                    if (arcadeResult["kickMsg"] != null) {
+                        if (arcadeResult["kickMsg"].Length == 0) {
                             ErrorNoticeController.Instance.DisplayError("You have been kicked. Kick reason not specify.");
                         } else {
-                            ErrorNoticeController.Instance.DisplayError(dictionary_r1["kickMsg"]);
+                            ErrorNoticeController.Instance.DisplayError(arcadeResult["kickMsg"]);
                         }
                     }
                     Application.LoadLevelAsync("Login");
@@ -548,19 +548,19 @@ public class DragonTigerMain : MonoBehaviour {
             }
 
             // Security checking - request id
-            if (!dictionary_r1.ContainsKey("requestid")) {
+            if (!arcadeResult.ContainsKey("requestid")) {
                 print("Don't have request id!");
                 // 不做任何處理
-            } else if (!MainController.IsSameRequestID(dictionary_r1["requestid"])) {
+            } else if (!MainController.IsSameRequestID(arcadeResult["requestid"])) {
                 print("Different request id!");
                 // 不做任何處理
             }
 
-            if (dictionary_r1["history"] == null) {
+            if (arcadeResult["history"] == null) {
                 print("I want to learn history!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
             } else {
-                this.history = dictionary_r1["history"].ToString();
+                this.history = arcadeResult["history"];
             }
 
             historyController.AssignResultHistory(history);
@@ -592,15 +592,15 @@ public class DragonTigerMain : MonoBehaviour {
             return;
         }
 
-        Dictionary<string, object> dictionary_r = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
+        Dictionary<string, object> json = JsonConvert.DeserializeObject<Dictionary<string, object>>(s);
 
-        if (dictionary_r.ContainsKey("slotArcadeResult")) {
-            print(dictionary_r["slotArcadeResult"]);
+        if (json.ContainsKey("slotArcadeResult")) {
+            print(json["slotArcadeResult"]);
 
-            Dictionary<string, string> dictionary_r1 = JsonConvert.DeserializeObject<Dictionary<string, string>>(dictionary_r["slotArcadeResult"].ToString());
+            Dictionary<string, string> arcadeResult = JsonConvert.DeserializeObject<Dictionary<string, string>>(json["slotArcadeResult"].ToString());
 
-            if (dictionary_r1["die"] != null) {
-                if (int.Parse(dictionary_r1["die"]) == 1) {
+            if (arcadeResult["die"] != null) {
+                if (int.Parse(arcadeResult["die"]) == 1) {
                     print("the game is dead!");
                     ErrorNoticeController.Instance.DisplayError("Game is offline.");
                     Application.LoadLevelAsync("GameContent");
@@ -608,20 +608,20 @@ public class DragonTigerMain : MonoBehaviour {
                 }
             }
 
-            if (dictionary_r1.ContainsKey("error"))
-                if (dictionary_r1["error"] != null) {
-                    print(dictionary_r1["error"]);
-                    ErrorNoticeController.Instance.DisplayError(dictionary_r1["error"]);
+            if (arcadeResult.ContainsKey("error"))
+                if (arcadeResult["error"] != null) {
+                    print(arcadeResult["error"]);
+                    ErrorNoticeController.Instance.DisplayError(arcadeResult["error"]);
                 }
 
-            if (dictionary_r1["kick"] != null) {
-                if (int.Parse(dictionary_r1["kick"]) == 1) {
+            if (arcadeResult["kick"] != null) {
+                if (int.Parse(arcadeResult["kick"]) == 1) {
                     print("Kick!");
-                    if (dictionary_r1["kickMsg"] != null) {
-                        if (dictionary_r1["kickMsg"].Length == 0) {
+                    if (arcadeResult["kickMsg"] != null) {
+                        if (arcadeResult["kickMsg"].Length == 0) {
                             ErrorNoticeController.Instance.DisplayError("You have been kicked. Kick reason not specify.");
                         } else {
-                            ErrorNoticeController.Instance.DisplayError(dictionary_r1["kickMsg"]);
+                            ErrorNoticeController.Instance.DisplayError(arcadeResult["kickMsg"]);
                         }
                     }
                     Application.LoadLevelAsync("Login");
@@ -630,36 +630,36 @@ public class DragonTigerMain : MonoBehaviour {
             }
 
             // Security checking - request id
-            if (!dictionary_r1.ContainsKey("requestid")) {
+            if (!arcadeResult.ContainsKey("requestid")) {
                 print("Don't have request id!");
                 // 不做任何處理
-            } else if (!MainController.IsSameRequestID(dictionary_r1["requestid"])) {
+            } else if (!MainController.IsSameRequestID(arcadeResult["requestid"])) {
                 print("Different request id!");
                 // 不做任何處理
             }
 
-            if (dictionary_r1.ContainsKey("history")) {
-                this.history = dictionary_r1["history"];
+            if (arcadeResult.ContainsKey("history")) {
+                this.history = arcadeResult["history"];
             } else {
                 print("I want to learn history!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
             }
 
 
-            if (dictionary_r1.ContainsKey("result")) {
-                this.result = dictionary_r1["result"];
+            if (arcadeResult.ContainsKey("result")) {
+                this.result = arcadeResult["result"];
             } else {
                 print("I got to have something to show!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
             }
-            if (dictionary_r1.ContainsKey("winamt")) {
-                this.totalWin = float.Parse(dictionary_r1["winamt"], System.Globalization.CultureInfo.InvariantCulture);
+            if (arcadeResult.ContainsKey("winamt")) {
+                this.totalWin = float.Parse(arcadeResult["winamt"], System.Globalization.CultureInfo.InvariantCulture);
             } else {
                 print("Let me win some money!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
             }
-            if (dictionary_r1.ContainsKey("playernewbalance")) {
-                MainController.Instance().balance = double.Parse(dictionary_r1["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
+            if (arcadeResult.ContainsKey("playernewbalance")) {
+                MainController.Instance().balance = double.Parse(arcadeResult["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
             } else {
                 print("I do have some money!");
                 ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");

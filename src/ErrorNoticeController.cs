@@ -21,13 +21,13 @@ public class ErrorNoticeController : MonoBehaviour
 		}
 	}
 
-	public void DisplayError(string e)
+	public void DisplayError(string message)
 	{
 		iTween.Stop(gameObject);
 		Mask.sizeDelta = new Vector2(0, Mask.sizeDelta.y);
 		
 		StopCoroutine("RemoveError");
-		ErrorText.text = e;
+		ErrorText.text = message;
 		iTween.ValueTo(gameObject, iTween.Hash("from", Mask.sizeDelta.x, "to", ErrorText.preferredWidth + 5, "onupdate", "UpdateMaskWidth", "time", 0.25f, "easetype", "linear", "oncomplete", "Done"));
 	}
 
