@@ -13,7 +13,7 @@ public class ContentRotation : MonoBehaviour
 	float angleRad ;
 	float angleDeg ;
 	float lerpAngle ;
-	float fakeTimer = 0;
+	float dragTime = 0;
 	[HideInInspector]
 	public bool lerp ;
 	bool hold ;
@@ -100,7 +100,7 @@ public class ContentRotation : MonoBehaviour
 	
 	public void OnMouseDrag() 
 	{
-		fakeTimer += Time.deltaTime * 5;
+		dragTime += Time.deltaTime * 5;
 	}
 	
 	public void OnMouseUp() 
@@ -110,9 +110,9 @@ public class ContentRotation : MonoBehaviour
 		Vector3 pressPos = Input.mousePosition ;
 		pressPos.z = 1 ;
 		secondPressPos = new Vector2(pressPos.x, pressPos.y) ;
-		currentSwipe = new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y) ;
+		currentSwipe = new Vector2(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y) ;
 		currentSwipe.Normalize() ;
-		dragDirection = currentSwipe.x * 1.0f ;
+		dragDirection = currentSwipe.x ;
 		if(dragDirection < -0.8f) 
 		{
 			for(int i = 0 ; i < contentHolder.Count; i++) 
@@ -131,22 +131,22 @@ public class ContentRotation : MonoBehaviour
 		{
 			lerp = true;
 		}
-		fakeTimer = 0;
+		dragTime = 0;
 	}
 	
 	public void OnMouseUpAsButton() 
 	{
 
-		Ray selectscreenray = Camera.main.ScreenPointToRay(Input.mousePosition);
-		RaycastHit hitscreen ;
-		if(Physics.Raycast(selectscreenray, out hitscreen, 10f)) 
+		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+		RaycastHit hit ;
+		if(Physics.Raycast(ray, out hit, 10f)) 
 		{
-			if(hitscreen.collider.gameObject.GetComponent<ContentScript>().isActiveAndEnabled && fakeTimer < holdTimer)
+			if(hit.collider.gameObject.GetComponent<ContentScript>().isActiveAndEnabled && dragTime < holdTimer)
 			{
-				gameSelect.SelectGame(hitscreen.collider.gameObject.GetComponent<ContentScript>().gameID) ;
+				gameSelect.SelectGame(hit.collider.gameObject.GetComponent<ContentScript>().gameID) ;
 			}
 		}
-		fakeTimer = 0;
+		dragTime = 0;
 	}
 
 	public void TweenLeft() 

@@ -40,29 +40,29 @@ public class DownloadManager : MonoBehaviour
 	}
 
 	// Starts the download of the server's file unless it is under way or done, and waits for it.
-	public IEnumerator WaitDownload(string name)
+	public IEnumerator WaitDownload(string fileName)
 	{
-		if (!downloads.ContainsKey(name))
-			downloads.Add(name, new WWW(MainController.GetServerAdd() + "/" + name));
-		WWW www = downloads[name];
+		if (!downloads.ContainsKey(fileName))
+			downloads.Add(fileName, new WWW(MainController.GetServerAdd() + "/" + fileName));
+		WWW www = downloads[fileName];
 		while (!www.isDone)
 			yield return null;
 	}
 
-	public WWW GetWWW(string name)
+	public WWW GetWWW(string fileName)
 	{
 		WWW www;
-		downloads.TryGetValue(name, out www);
+		downloads.TryGetValue(fileName, out www);
 		return www;
 	}
 
-	public void DisposeWWW(string name)
+	public void DisposeWWW(string fileName)
 	{
 		WWW www;
-		if (downloads.TryGetValue(name, out www))
+		if (downloads.TryGetValue(fileName, out www))
 		{
 			www.Dispose();
-			downloads.Remove(name);
+			downloads.Remove(fileName);
 		}
 	}
 }

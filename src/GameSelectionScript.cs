@@ -121,9 +121,9 @@ public class GameSelectionScript : MonoBehaviour
 		EventSystem.SetActive(false) ;
 		WWWForm form = new WWWForm() ;
 		form.AddField("gameid", id) ;
-		form.AddField("ssid", MainController.Instance().ssid) ; ;
-		form.AddField("playerid", MainController.Instance().playerid) ; ;
-		form.AddField("username", MainController.Instance().username) ; ;
+		form.AddField("ssid", MainController.Instance().ssid) ;
+		form.AddField("playerid", MainController.Instance().playerid) ;
+		form.AddField("username", MainController.Instance().username) ;
 		WWW www = new WWW(MainController.GetServerAdd() + "/remote/gameAuth.php", form) ;
 		yield return www;
 		EventSystem.SetActive(true) ;
@@ -181,7 +181,7 @@ public class GameSelectionScript : MonoBehaviour
 				if(authresult["die"].Length > 0 && int.Parse(authresult["die"]) == 1)
 				{
 					print ("The game is offline!") ;
-					return "The game is offline." ;;
+					return "The game is offline." ;
 				}
 			}
 			if(authresult["error"] != null) 
@@ -232,24 +232,24 @@ public class GameSelectionScript : MonoBehaviour
 		}
 	}
 
-	IEnumerator DownloadGame(string g, string sn) 
+	IEnumerator DownloadGame(string link, string sceneName) 
 	{
-		if(!Application.CanStreamedLevelBeLoaded(sn)) 
+		if(!Application.CanStreamedLevelBeLoaded(sceneName)) 
 		{
-			yield return StartCoroutine(DownloadManager.Instance.WaitDownload(g + ".assetBundle")) ;
-			AssetBundle sceneBundle = DownloadManager.Instance.GetWWW(g + ".assetBundle").assetBundle ;
-			MainController.AddScene(sn) ;
+			yield return StartCoroutine(DownloadManager.Instance.WaitDownload(link + ".assetBundle")) ;
+			AssetBundle sceneBundle = DownloadManager.Instance.GetWWW(link + ".assetBundle").assetBundle ;
+			MainController.AddScene(sceneName) ;
 			if(GameObject.Find("BGM"))
 				Destroy(GameObject.Find("BGM")) ;
-			Application.LoadLevelAsync(sn) ;
+			Application.LoadLevelAsync(sceneName) ;
 			yield return null ;
-			DownloadManager.Instance.DisposeWWW(g + ".assetBundle") ;
+			DownloadManager.Instance.DisposeWWW(link + ".assetBundle") ;
 		}
 		else
 		{
 			if(GameObject.Find("BGM"))
 				Destroy(GameObject.Find("BGM")) ;
-			Application.LoadLevelAsync(sn);
+			Application.LoadLevelAsync(sceneName);
 		}
 	}
 }

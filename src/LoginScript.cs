@@ -57,9 +57,9 @@ public class LoginScript : MonoBehaviour
 		if(PlayerPrefs.HasKey(PlayerPrefRememberMe)) 
 		{
 			ToggleRemember.isOn = true ;
-			string[] t = PlayerPrefs.GetString(PlayerPrefRememberMe).Split(new char[1]{'#'}, 2) ; 
-			InputUsername.text = t[0] ;
-			InputPassword.text = t[1] ;
+			string[] saved = PlayerPrefs.GetString(PlayerPrefRememberMe).Split(new char[1]{'#'}, 2) ; 
+			InputUsername.text = saved[0] ;
+			InputPassword.text = saved[1] ;
 		}
 		yield return new WaitForSeconds(1.5f) ;
 		if(GameObject.Find("BGM"))
@@ -82,19 +82,19 @@ public class LoginScript : MonoBehaviour
 
 	public void Login() 
 	{
-		string us = InputUsername.text ;
-		string pw = InputPassword.text ;
-		if(us == "clearcache") 
+		string username = InputUsername.text ;
+		string password = InputPassword.text ;
+		if(username == "clearcache") 
 		{
-			if(pw.Length == 0) 
+			if(password.Length == 0) 
 			{
 				ClearCache() ;
 				InputUsername.text = string.Empty ;
 				return ;
 			}
 		}
-		if(us.Length > 0 && pw.Length > 0)
-			StartCoroutine(LogInToServer(us, pw)) ;
+		if(username.Length > 0 && password.Length > 0)
+			StartCoroutine(LogInToServer(username, password)) ;
 	}
 
 	public void RememberUserPass() 
@@ -119,8 +119,8 @@ public class LoginScript : MonoBehaviour
 		{
 			if(PlayerPrefs.HasKey(PlayerPrefRememberMe)) 
 			{
-				string[] s = PlayerPrefs.GetString(PlayerPrefRememberMe).Split(new char[1]{'#'}, 2) ;
-				if(s[0] != InputUsername.text || s[1] != InputPassword.text) 
+				string[] saved = PlayerPrefs.GetString(PlayerPrefRememberMe).Split(new char[1]{'#'}, 2) ;
+				if(saved[0] != InputUsername.text || saved[1] != InputPassword.text) 
 				{
 					ToggleRemember.isOn = false ;
 					PlayerPrefs.DeleteKey(PlayerPrefRememberMe) ;
@@ -194,11 +194,11 @@ public class LoginScript : MonoBehaviour
 		// 1440 / 810 ; 1280 / 720 ; iPhone 6 2.04
 		if((float)Screen.currentResolution.width / Screen.currentResolution.height >= 1.5f )
 		{
-			MainController.Instance().currentDevice = 0 ;
+			MainController.Instance().currentDevice = MainController.MobilePhone ;
 		}
 		else  
 		{
-			MainController.Instance().currentDevice = 1 ;
+			MainController.Instance().currentDevice = MainController.Tablet ;
 		}
 	}
 }

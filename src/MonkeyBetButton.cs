@@ -27,8 +27,7 @@ public class MonkeyBetButton : MonoBehaviour, IEventSystemHandler, IPointerDownH
 
 	void Start()
 	{
-		string tmp = name.Substring(4);
-		string[] splitString = tmp.Split('-');
+		string[] splitString = name.Substring(4).Split('-');
 		
 		betNumber = splitString[0] + splitString[1];
 		
@@ -68,7 +67,7 @@ public class MonkeyBetButton : MonoBehaviour, IEventSystemHandler, IPointerDownH
 		}
 	}
 
-	public void OnPointerExit(PointerEventData EventData)
+	public void OnPointerExit(PointerEventData eventData)
 	{
 		if (MonkeyMain.Instance ().RapidBet || initRapidBet) {
 			MonkeyMain.Instance ().RapidBet = false;

@@ -60,9 +60,9 @@ public class MonkeyGameGuideController : MonoBehaviour
 	{
 		HidePages ();
 		Page [p].SetActive (true);
-		RectTransform[] rchildern = Page [p].GetComponentsInChildren<RectTransform> (true);
-		foreach (RectTransform rchild in rchildern) {
-			rchild.gameObject.SetActive (true);	
+		RectTransform[] children = Page [p].GetComponentsInChildren<RectTransform> (true);
+		foreach (RectTransform child in children) {
+			child.gameObject.SetActive (true);	
 		}
 
 		if (language == "Chinese") {

@@ -18,21 +18,21 @@ public class MonkeyHistoryPanelController : MonoBehaviour
 
 	public MonkeyHistoryPanelController() { }
 	
-	public void UpdateHistory(string h)
+	public void UpdateHistory(string history)
 	{
 		Title.SetActive (true);
 		if (historyList == null)
 						historyList = new List<MonkeyHistoryPanel>();
 		
-		float y = PanelPrefab.GetComponent<RectTransform>().rect.height;
+		float panelHeight = PanelPrefab.GetComponent<RectTransform>().rect.height;
 
-		string [] sData = System.Array.FindAll(h.Split('|'), s => s.Length >= 3);
-		for(int i = 0; i < sData.Length; i++)
+		string [] rounds = System.Array.FindAll(history.Split('|'), s => s.Length >= 3);
+		for(int i = 0; i < rounds.Length; i++)
 		{
-			if(sData[i].Length < 3) 
+			if(rounds[i].Length < 3) 
 				continue;
 
-			string [] tmp = sData[i].Split(',');
+			string [] bets = rounds[i].Split(',');
 			
 			if(i == historyList.Count)
 			{
@@ -54,29 +54,29 @@ public class MonkeyHistoryPanelController : MonoBehaviour
 				historyList[i].Holder[j].GetComponent<RectTransform>().anchoredPosition = new Vector2(historyList[i].Holder[j].GetComponent<RectTransform>().anchoredPosition.x, 0); 
 			}
 			
-			historyList[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, i*-y);
+			historyList[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, i*-panelHeight);
 
-			for(int j = 0; j < tmp.Length; j++)
+			for(int j = 0; j < bets.Length; j++)
 			{
-				string [] data = tmp[j].Split('_');
+				string [] data = bets[j].Split('_');
 				historyList[i].Result[j].text = int.Parse (data[0]) > int.Parse (data[1]) ? data[0] + "-" + data[1] :  data[1] + "-" + data[0];
 				historyList[i].Payout[j].text = data[2];
 
-				historyList[i].Result[1].gameObject.SetActive ( tmp.Length == 1 ?  false : true );
-				historyList[i].Result[2].gameObject.SetActive ( tmp.Length == 1 ?  false : true );
-				historyList[i].Payout[1].gameObject.SetActive( tmp.Length == 1 ?  false : true );
-				historyList[i].Payout[2].gameObject.SetActive (  tmp.Length == 1 ?  false : true);
+				historyList[i].Result[1].gameObject.SetActive ( bets.Length == 1 ?  false : true );
+				historyList[i].Result[2].gameObject.SetActive ( bets.Length == 1 ?  false : true );
+				historyList[i].Payout[1].gameObject.SetActive( bets.Length == 1 ?  false : true );
+				historyList[i].Payout[2].gameObject.SetActive (  bets.Length == 1 ?  false : true);
 
-				historyList[i].JackpotLabel.gameObject.SetActive(false);
+				historyList[i].JackpotLabel.SetActive(false);
 				historyList[i].Jackpot.gameObject.SetActive(false);
 				// jackpot
 				if(int.Parse(data[3]) > 0)
 				{
-					historyList[i].JackpotLabel.gameObject.SetActive(true);
+					historyList[i].JackpotLabel.SetActive(true);
 					historyList[i].Jackpot.gameObject.SetActive(true);
 					historyList[i].Jackpot.text = data[3];
 				}else{
-					historyList[i].JackpotLabel.gameObject.SetActive(false);
+					historyList[i].JackpotLabel.SetActive(false);
 					historyList[i].Jackpot.gameObject.SetActive(false);
 				}
 

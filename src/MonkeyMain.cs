@@ -148,17 +148,17 @@ public class MonkeyMain : MonoBehaviour {
 			ExitGame();
 		}
 		if(racing){
-			float index = 0;
-			int buff = -2;
+			float leaderY = 0;
+			int cameraOffset = -2;
 			for(int i=0;i<TotalMonkey;i++){
-				if(monkeyList[i].transform.position.y > index){
-					index = monkeyList[i].transform.position.y;
+				if(monkeyList[i].transform.position.y > leaderY){
+					leaderY = monkeyList[i].transform.position.y;
 				}
 			}
 			// The camera follows the leading monkey, 2 units behind it, and only moves upward,
 			// never back. A Lerp with t = 1 returns the target directly.
-			if(index+buff>=Camera.main.transform.position.y){
-				Camera.main.transform.position = new Vector3(0, Mathf.Lerp(Camera.main.transform.position.y, index + buff, 1), 0);
+			if(leaderY+cameraOffset>=Camera.main.transform.position.y){
+				Camera.main.transform.position = new Vector3(0, Mathf.Lerp(Camera.main.transform.position.y, leaderY + cameraOffset, 1), 0);
 			}
 		}
 	}
@@ -190,51 +190,51 @@ public class MonkeyMain : MonoBehaviour {
 			return;
 		}
 		
-		var jsonSerializer = JsonConvert.DeserializeObject<Dictionary<string,object>>(s);
-		if(jsonSerializer.ContainsKey("auth")){
-			print(jsonSerializer["auth"]);
-			var keyValuePairs = JsonConvert.DeserializeObject<Dictionary<string,string>>(jsonSerializer["auth"].ToString());
+		var json = JsonConvert.DeserializeObject<Dictionary<string,object>>(s);
+		if(json.ContainsKey("auth")){
+			print(json["auth"]);
+			var auth = JsonConvert.DeserializeObject<Dictionary<string,string>>(json["auth"].ToString());
 				
-			if(keyValuePairs.ContainsKey("kick") && Int32.Parse(keyValuePairs["kick"]) == 1){
-				if(!keyValuePairs.ContainsKey("kickMsg") || keyValuePairs["kickMsg"] == null || keyValuePairs["kickMsg"] == string.Empty){
+			if(auth.ContainsKey("kick") && Int32.Parse(auth["kick"]) == 1){
+				if(!auth.ContainsKey("kickMsg") || auth["kickMsg"] == null || auth["kickMsg"] == string.Empty){
 					print("Kick reason not specify!");
 					ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
 				}else{
-					print(keyValuePairs["kickMsg"]);
-					ErrorNoticeController.Instance.DisplayError(keyValuePairs["kickMsg"]);
+					print(auth["kickMsg"]);
+					ErrorNoticeController.Instance.DisplayError(auth["kickMsg"]);
 				}
 				Application.LoadLevelAsync("Login");
 				return;
 			}
 
-			if(keyValuePairs.ContainsKey("die") && keyValuePairs["die"] != null && keyValuePairs["die"] != string.Empty && Int32.Parse(keyValuePairs["die"]) == 1){
+			if(auth.ContainsKey("die") && auth["die"] != null && auth["die"] != string.Empty && Int32.Parse(auth["die"]) == 1){
 					print("Game is dead!");
 					ErrorNoticeController.Instance.DisplayError("Game is offline");
 					Application.LoadLevelAsync("GameContent");
 					return;
 			}
 
-			if(keyValuePairs.ContainsKey("error") && keyValuePairs["error"] != null && keyValuePairs["error"] != string.Empty){
-					print(keyValuePairs["error"]);
-					ErrorNoticeController.Instance.DisplayError(keyValuePairs["error"]);
+			if(auth.ContainsKey("error") && auth["error"] != null && auth["error"] != string.Empty){
+					print(auth["error"]);
+					ErrorNoticeController.Instance.DisplayError(auth["error"]);
 			}
 				
-			if(keyValuePairs.ContainsKey("playerid")){
-				MainController.Instance().playerid = keyValuePairs["playerid"];
+			if(auth.ContainsKey("playerid")){
+				MainController.Instance().playerid = auth["playerid"];
 			}else{
 				print("player id not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 			}
 
-			if(keyValuePairs.ContainsKey("ucurrency")){
-				MainController.Instance().ucurrency = keyValuePairs["ucurrency"];
+			if(auth.ContainsKey("ucurrency")){
+				MainController.Instance().ucurrency = auth["ucurrency"];
 			}else{
 				print("currency not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 			}
 
-			if(keyValuePairs.ContainsKey("username")){
-				MainController.Instance().username = keyValuePairs["username"];
+			if(auth.ContainsKey("username")){
+				MainController.Instance().username = auth["username"];
 			}else{
 				print("username not found!");
 				ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
@@ -286,9 +286,9 @@ public class MonkeyMain : MonoBehaviour {
 		StartCoroutine("BetScreenTransition");
 	}
 
-	public void ChangeBetAmount(int i){
+	public void ChangeBetAmount(int amount){
 		GetComponent<AudioSource>().Play();
-		BetAmount = i;
+		BetAmount = amount;
 	}
 
 	public void EndRace(){
@@ -314,34 +314,34 @@ public class MonkeyMain : MonoBehaviour {
 
 	private IEnumerator BetScreenTransition(){
 		SkipButton.SetActive(true);
-		var tempWinAmount = 0;
+		var remainingWin = 0;
 		var jumpInterval = 1;
 		var jumpValue = 2;
 		WinText.text = ((int)winAmount).ToString();
-		tempWinAmount = (int)winAmount;
+		remainingWin = (int)winAmount;
 		yield return new WaitForSeconds(2f);
-		var soundInterval = 0f;
+		var lastSoundTime = 0f;
 		// The winnings are counted into the credit text in steps of jumpValue every 0.01 s. The
 		// step doubles every 100 steps, and the first doubling comes after 99 because jumpInterval
 		// starts at 1. The last step is clamped so the count never goes below zero. For example,
 		// with 500 won: 99 steps of 2 move 198, then 75 steps of 4 move 300, then one step of 2
 		// moves the rest.
-		while(tempWinAmount > 0){
+		while(remainingWin > 0){
 			// The coin sound is throttled to at most one every 0.1 s of real time, so fast steps
 			// don't stack clips.
-			if(soundInterval == 0 || Time.realtimeSinceStartup - soundInterval > 0.1f){
+			if(lastSoundTime == 0 || Time.realtimeSinceStartup - lastSoundTime > 0.1f){
 				GetComponent<AudioSource>().PlayOneShot(CoinDropClip);
-				soundInterval = Time.realtimeSinceStartup;
+				lastSoundTime = Time.realtimeSinceStartup;
 			}
-			if(tempWinAmount - jumpValue < 0){
-				jumpValue = tempWinAmount;
+			if(remainingWin - jumpValue < 0){
+				jumpValue = remainingWin;
 			}
-			tempWinAmount-= jumpValue;
+			remainingWin-= jumpValue;
 			// Credits are updated by parsing the displayed text. SkipToBetScreen replaces this
 			// text with the server balance, so an interrupted count still ends on the right
 			// figure.
 			CreditText.text = (double.Parse(CreditText.text) + jumpValue).ToString("f2");
-			WinText.text = tempWinAmount.ToString();
+			WinText.text = remainingWin.ToString();
 			jumpInterval+=1;
 			if(jumpInterval == 100){
 				jumpValue*=2;
@@ -376,16 +376,16 @@ public class MonkeyMain : MonoBehaviour {
 		BetLabel.SetActive(true);
 		SkipButton.SetActive(false);
 
-		var tempODD = new List<int>();
+		var remainingOdds = new List<int>();
 
-		tempODD.AddRange(ODD);
+		remainingOdds.AddRange(ODD);
 
 		// Each button draws a distinct odds value from a copy of ODD without replacement.
 		// BetButtons.Length must not exceed ODD.Count (15), or the draw runs out of values.
 		for(int i=0;i<BetButtons.Length;i++){
-			int index = UnityEngine.Random.Range(0, tempODD.Count);
-			BetButtons[i].GetComponent<MonkeyBetButton>().SetPayout(tempODD[index]);
-			tempODD.RemoveAt(index);
+			int index = UnityEngine.Random.Range(0, remainingOdds.Count);
+			BetButtons[i].GetComponent<MonkeyBetButton>().SetPayout(remainingOdds[index]);
+			remainingOdds.RemoveAt(index);
 			BetButtons[i].GetComponent<MonkeyBetButton>().ChangeSprite(0);
 			BetButtons[i].GetComponent<Button>().interactable = true;
 			BetButtons[i].GetComponent<MonkeyBetButton>().ClearBet();
@@ -433,9 +433,9 @@ public class MonkeyMain : MonoBehaviour {
 	/// <summary>
 	/// When the last stake is withdrawn, the race cannot be started.
 	/// </summary>
-	public void CancelBet(int i){
-		CreditText.text = (double.Parse(CreditText.text) + i).ToString("f2");
-		TotalBet -= i;
+	public void CancelBet(int amount){
+		CreditText.text = (double.Parse(CreditText.text) + amount).ToString("f2");
+		TotalBet -= amount;
 		if(TotalBet == 0){
 			StartRaceButton.GetComponent<Button>().interactable = false;
 		}
@@ -545,7 +545,7 @@ public class MonkeyMain : MonoBehaviour {
 	}
 
 	private void SetupMonkeys(){
-		List<float> speedList = new List<float>{15, 15.5f, 15.5f, 16};
+		List<float> timeList = new List<float>{15, 15.5f, 15.5f, 16};
 		float camWidth = Tools.GetCameraWidth();
 		float camHeight = Tools.GetCameraHeight();
 		// The start line sits 2.25 units above the bottom edge of the camera.
@@ -565,31 +565,31 @@ public class MonkeyMain : MonoBehaviour {
 		for(int i=0;i<TotalMonkey;i++){
 			iTween.Stop(monkeyList[i]);
 			monkeyList[i].GetComponent<MonkeySpriteController>().SetMonkeyAnimator(i);
-			float speed;
+			float finishTime;
 			// The winner gets AverageTime and the runner-up AverageTime + 0.5, so the two
 			// server-chosen monkeys finish in that order relative to each other. Every other
-			// monkey draws a distinct time from speedList without replacement. The list holds four
+			// monkey draws a distinct time from timeList without replacement. The list holds four
 			// values, so at most six monkeys can be set up.
 			if(i+1 == result[0]){
-				speed = AverageTime;
+				finishTime = AverageTime;
 			}else if(i+1 == result[1]){
-				speed = AverageTime+0.5f;
+				finishTime = AverageTime+0.5f;
 			}else{
-				int index = UnityEngine.Random.Range(0, speedList.Count);
-				speed = speedList[index];
-				speedList.RemoveAt(index);
+				int index = UnityEngine.Random.Range(0, timeList.Count);
+				finishTime = timeList[index];
+				timeList.RemoveAt(index);
 			}
 			monkeyList[i].SetActive(true);
 			monkeyStick[i].SetActive(true);
 			monkeyList[i].GetComponent<MonkeySpeedController>().Setup();
 			// eagle is the 1-based number of the monkey that falls, and 0 means none. The falling
-			// monkey gets AverageTime instead of its drawn speed.
+			// monkey gets AverageTime instead of its drawn time.
 			if(eagle == i+1){
 				monkeyList[i].GetComponent<MonkeySpeedController>().Fall = true;
 				monkeyList[i].GetComponent<MonkeySpeedController>().AssignTimeComplete(AverageTime);
 			}else{
 				monkeyList[i].GetComponent<MonkeySpeedController>().Fall = false;
-				monkeyList[i].GetComponent<MonkeySpeedController>().AssignTimeComplete(speed);
+				monkeyList[i].GetComponent<MonkeySpeedController>().AssignTimeComplete(finishTime);
 			}
 			// Monkeys are spread horizontally in steps of gap, offset by 2.7 gaps so the row sits
 			// roughly centred. For example, with camWidth 10 and TotalMonkey 6, gap is 1.5 and
@@ -624,15 +624,15 @@ public class MonkeyMain : MonoBehaviour {
 		}
 	}
 
-	public void BetPlaced(float i){
+	public void BetPlaced(float amount){
 		GetComponent<AudioSource>().PlayOneShot(AddBetClip);
-		TotalBet += i;
-		CreditText.text = (double.Parse(CreditText.text) - i).ToString("f2");
+		TotalBet += amount;
+		CreditText.text = (double.Parse(CreditText.text) - amount).ToString("f2");
 	}
 
-	public void RegisterBetHistory(MonkeyBetButton b, int i){
-		betList.Add(b);
-		amountList.Add(i);
+	public void RegisterBetHistory(MonkeyBetButton button, int amount){
+		betList.Add(button);
+		amountList.Add(amount);
 		UndoButton.GetComponent<Button>().interactable = true;
 	}
 
@@ -660,26 +660,26 @@ public class MonkeyMain : MonoBehaviour {
 		MonkeyApiController.GetResult(MainController.Instance().ssid,MainController.Instance().playerid,0,SLOTID,0, MainController.GenerateRequestID(), payout, amount);
 	}
 
-	public void GetMonkeyResultResult(string result){
+	public void GetMonkeyResultResult(string reply){
 		EventSystem.SetActive(true);
 		LoadingController.Instance().HideLoading();
 		MonkeyApiController.myCallback -= GetMonkeyResultResult;
 
-		if(result.IndexOf("connectionfail") > -1){
+		if(reply.IndexOf("connectionfail") > -1){
 			ErrorNoticeController.Instance.DisplayError("Unable to connect to the server. ");
 			return;
 		}
-		print(result);
-		var jsonSerializer = JsonConvert.DeserializeObject<Dictionary<string,object>>(result);
+		print(reply);
+		var json = JsonConvert.DeserializeObject<Dictionary<string,object>>(reply);
 		
-		if(jsonSerializer.ContainsKey("slotArcadeResult")){
-			print(jsonSerializer["slotArcadeResult"]);
-			var keyValuePairs = JsonConvert.DeserializeObject<Dictionary<string,string>>(jsonSerializer["slotArcadeResult"].ToString());
+		if(json.ContainsKey("slotArcadeResult")){
+			print(json["slotArcadeResult"]);
+			var arcadeResult = JsonConvert.DeserializeObject<Dictionary<string,string>>(json["slotArcadeResult"].ToString());
 			
-			if(keyValuePairs.ContainsKey("requestid")){
+			if(arcadeResult.ContainsKey("requestid")){
 				// The reply is dropped unless its request id matches the one generated for this
 				// request.
-				if(!MainController.IsSameRequestID(keyValuePairs["requestid"])){
+				if(!MainController.IsSameRequestID(arcadeResult["requestid"])){
 					print("Security breached, abondon ship!");
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 					return;
@@ -687,81 +687,81 @@ public class MonkeyMain : MonoBehaviour {
 			}
 
 			// die = 1 means the game is offline, and the player is sent back to the lobby scene.
-			if(keyValuePairs.ContainsKey("die") && keyValuePairs["die"] != null && Int32.Parse(keyValuePairs["die"]) == 1){
+			if(arcadeResult.ContainsKey("die") && arcadeResult["die"] != null && Int32.Parse(arcadeResult["die"]) == 1){
 				print("Game is dead!");
 				ErrorNoticeController.Instance.DisplayError("Game is offline");
 				Application.LoadLevelAsync("GameContent");
 				return;
 			}
 
-			if(keyValuePairs.ContainsKey("error") && keyValuePairs["error"] != null){
-				print(keyValuePairs["error"]);
-				ErrorNoticeController.Instance.DisplayError(keyValuePairs["error"]);
+			if(arcadeResult.ContainsKey("error") && arcadeResult["error"] != null){
+				print(arcadeResult["error"]);
+				ErrorNoticeController.Instance.DisplayError(arcadeResult["error"]);
 			}
 			
 			// A kick returns the player to login, with the server's message if one is given.
-			if(keyValuePairs.ContainsKey("kick") && Int32.Parse(keyValuePairs["kick"]) == 1){
-				if(!keyValuePairs.ContainsKey("kickMsg") || keyValuePairs["kickMsg"] == string.Empty || keyValuePairs["kickMsg"] == null){
+			if(arcadeResult.ContainsKey("kick") && Int32.Parse(arcadeResult["kick"]) == 1){
+				if(!arcadeResult.ContainsKey("kickMsg") || arcadeResult["kickMsg"] == string.Empty || arcadeResult["kickMsg"] == null){
 					print("Kick reason not specify!");
 					ErrorNoticeController.Instance.DisplayError("You have been kicked, kick reason not specify.");
 				}else{
-					print(keyValuePairs["kickMsg"]);
-					ErrorNoticeController.Instance.DisplayError(keyValuePairs["kickMsg"]);
+					print(arcadeResult["kickMsg"]);
+					ErrorNoticeController.Instance.DisplayError(arcadeResult["kickMsg"]);
 				}
 				Application.LoadLevelAsync("Login");
 				return;
 			}
 			
-			if(!keyValuePairs.ContainsKey("history")){
+			if(!arcadeResult.ContainsKey("history")){
 				print("There must be a history to tell!");
 				history = string.Empty;
 			}else{
-				history = keyValuePairs["history"];
+				history = arcadeResult["history"];
 			}
 
 			var freeRound = false;
 			// A missing or empty result marks a round with no race. Only balance and history are
 			// refreshed.
-			if(!keyValuePairs.ContainsKey("result")){
+			if(!arcadeResult.ContainsKey("result")){
 				freeRound = true;
 				serverResult = string.Empty;
-			}else if(keyValuePairs["result"] == string.Empty){
+			}else if(arcadeResult["result"] == string.Empty){
 				serverResult = string.Empty;
 				freeRound = true;
 			}else{
-				serverResult = keyValuePairs["result"];
+				serverResult = arcadeResult["result"];
 			}
 			if(!freeRound){
-				if(!keyValuePairs.ContainsKey("eagle")){
+				if(!arcadeResult.ContainsKey("eagle")){
 					print("There must be a eagle result!");
 					eagle = 0;
 				}else{
-					eagle = Int32.Parse(keyValuePairs["eagle"]);
+					eagle = Int32.Parse(arcadeResult["eagle"]);
 				}
-				if(!keyValuePairs.ContainsKey("jackpot")){
+				if(!arcadeResult.ContainsKey("jackpot")){
 					print("What, jackpot don't exist!?");
 					jackpot = 0;
 				}else{
-					jackpot = float.Parse(keyValuePairs["jackpot"], System.Globalization.CultureInfo.InvariantCulture);
+					jackpot = float.Parse(arcadeResult["jackpot"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				// A real round requires both winamt and playernewbalance. Without either, the
 				// round stops before any race starts.
-				if(!keyValuePairs.ContainsKey("winamt")){
+				if(!arcadeResult.ContainsKey("winamt")){
 					print("Time to pay back!");
 					winAmount = 0;
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 					return;
 				}else{
-					winAmount = float.Parse(keyValuePairs["winamt"], System.Globalization.CultureInfo.InvariantCulture);
+					winAmount = float.Parse(arcadeResult["winamt"], System.Globalization.CultureInfo.InvariantCulture);
 				}
-				if(!keyValuePairs.ContainsKey("playernewbalance")){
+				if(!arcadeResult.ContainsKey("playernewbalance")){
 					print("How are you going to play if you don have credit?");
 					ErrorNoticeController.Instance.DisplayError("Server error, please contact admin");
 					return;
 				}else{
 					// The server's new balance overwrites the local one and is what
 					// SkipToBetScreen later shows.
-					MainController.Instance().balance = double.Parse(keyValuePairs["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
+					MainController.Instance().balance = double.Parse(arcadeResult["playernewbalance"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 			print(freeRound);

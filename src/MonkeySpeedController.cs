@@ -47,41 +47,39 @@ public class MonkeySpeedController : MonoBehaviour {
         timeInterval.Clear();
 
         // The integer Random.Range excludes 13, so there are 3 to 12 segments.
-        int timeInt = Random.Range(3,13);
-        float rt;
+        int segmentCount = Random.Range(3,13);
+        float phaseTime;
         if(phaseOne){
-            rt = MonkeyMain.Instance().AverageTime * Random.Range(0.3f,0.6f);
-            remainingTime = time - rt;
+            phaseTime = MonkeyMain.Instance().AverageTime * Random.Range(0.3f,0.6f);
+            remainingTime = time - phaseTime;
         }else{
-            rt = remainingTime;
+            phaseTime = remainingTime;
         }
-        float interval = rt / timeInt;
+        float timePerSegment = phaseTime / segmentCount;
 
         if(phaseOne){
             remainingDistance = MonkeyMain.Instance().Distance * Random.Range(0.4f,0.6f);
         }        
-        float rd = phaseOne ? MonkeyMain.Instance().Distance - remainingDistance : remainingDistance;
-        float diInterval = rd / timeInt;
-        for( int i = 0 ; i < timeInt; i++){
+        float phaseDistance = phaseOne ? MonkeyMain.Instance().Distance - remainingDistance : remainingDistance;
+        float distancePerSegment = phaseDistance / segmentCount;
+        for( int i = 0 ; i < segmentCount; i++){
             // Each segment is jittered by ±25%, so the drawn pieces no longer sum to the target.
-            float v = Random.Range(interval * 0.75f, interval * 1.25f);
-            timeInterval.Add( v );
-            rt -= v;
+            float segmentTime = Random.Range(timePerSegment * 0.75f, timePerSegment * 1.25f);
+            timeInterval.Add( segmentTime );
+            phaseTime -= segmentTime;
 
-            float vv = Random.Range(diInterval * 0.75f, diInterval * 1.25f);
-            distanceInterval.Add( vv );
-            rd -= vv;
+            float segmentDistance = Random.Range(distancePerSegment * 0.75f, distancePerSegment * 1.25f);
+            distanceInterval.Add( segmentDistance );
+            phaseDistance -= segmentDistance;
         }
         //perform check
-        rt /= timeInt;
+        phaseTime /= segmentCount;
         // The leftover is spread evenly back over all segments so the totals match exactly. For
         // example, 10 s drawn as 2, 3, 2.5 and 3 leaves -0.5, and each segment gets -0.125.
-        rd /= timeInt;
-        for(int i = 0; i < timeInt; i++){
-            timeInterval[i]+= rt;
-            distanceInterval[i]+= rd;
-        }
-        for(int i = 0 ; i < timeInterval.Count; i ++){
+        phaseDistance /= segmentCount;
+        for(int i = 0; i < segmentCount; i++){
+            timeInterval[i]+= phaseTime;
+            distanceInterval[i]+= phaseDistance;
         }
         currentIndex = 0;
         // Phase two starts moving at once. Phase one waits for GameStart.

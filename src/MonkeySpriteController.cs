@@ -6,7 +6,7 @@ public class MonkeySpriteController : MonoBehaviour {
     public bool IsMonkey;
 
     private Animator animator;
-    private SpriteRenderer MonkeyNumber;
+    private SpriteRenderer numberRenderer;
 
 	/// <summary>
 	/// i indexes both MonkeyAnimator and Numbers, so the two arrays must stay in the same order.
@@ -15,10 +15,10 @@ public class MonkeySpriteController : MonoBehaviour {
         CheckAnimator();
         animator.runtimeAnimatorController = MonkeyAnimator[i];
         if(IsMonkey){
-            if(MonkeyNumber==null){
+            if(numberRenderer==null){
                 GetMonkeyNumberSprite();
             }
-            MonkeyNumber.sprite = Numbers[i];
+            numberRenderer.sprite = Numbers[i];
         }
     }
 
@@ -49,7 +49,7 @@ public class MonkeySpriteController : MonoBehaviour {
 
     private void GetMonkeyNumberSprite(){
         // Expects a child named "Number" carrying a SpriteRenderer.
-        MonkeyNumber = transform.FindChild("Number").GetComponent<SpriteRenderer>();
+        numberRenderer = transform.FindChild("Number").GetComponent<SpriteRenderer>();
     }
 
 }

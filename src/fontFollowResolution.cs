@@ -22,6 +22,6 @@ public class fontFollowResolution : MonoBehaviour {
 	void Update () {			
 		// Font size follows width only, in proportion to the width at start, e.g. size 20 at 800
 		// wide becomes 30 at 1200.
-		text.fontSize = Mathf.RoundToInt (size * Screen.width / (screenW*1f));
+		text.fontSize = Mathf.RoundToInt (size * Screen.width / screenW);
 	}
 }
