@@ -292,13 +292,11 @@ public class SlotMachineStoneAgeController : MonoBehaviour
         middleEnable = false;
         iTween.AudioTo(gameObject, iTween.Hash("audiosource", SourceSpin, "volume", 0, "easetype", "linear"));
 		int i = 0;
-        { 
-            // Reels stop left to right, StopInterval seconds apart.
-            for (i = 0; i < TotalReel; i++)
-            {
-                reels[i].GetComponent<SlotMachineStoneReelController>().StopReelSpin();
-				yield return new WaitForSeconds(StopInterval);
-			}
+        // Reels stop left to right, StopInterval seconds apart.
+        for (i = 0; i < TotalReel; i++)
+        {
+            reels[i].GetComponent<SlotMachineStoneReelController>().StopReelSpin();
+			yield return new WaitForSeconds(StopInterval);
 		}
 		yield return new WaitForSeconds(0.5f);
 		StartCoroutine(CheckWin());
