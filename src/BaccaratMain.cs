@@ -459,7 +459,7 @@ public class BaccaratMain : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Draws random hands until the local outcome equals the server's winner serverWinner (1 player, 2 tie, 3
+	/// Draws random hands until the local outcome equals serverWinner (1 player, 2 tie, 3
 	/// banker); each retry recurses, so any other value of serverWinner never ends.
 	/// </summary>
 	private void GenerateResult(int serverWinner)
